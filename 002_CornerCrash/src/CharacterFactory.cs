@@ -1,0 +1,67 @@
+using CornerCrash;
+using Belvedex.Draw;
+
+namespace CornerCrash
+{
+  class CharacterFactory
+  {
+    private static CharacterFactory instance;
+    
+    private CharacterFactory()
+    {
+    }
+    public static CharacterFactory getInstance()
+    {
+      if (instance != null){
+        return instance;
+      }
+      instance = new CharacterFactory();
+      return instance;
+    }
+    
+    //キャラクタを作成するファクトリメソッド
+    public Character GenerateChar(CornerCrashDefine.characterType type, Screen2DGl pscreen, BGMap pMap)
+    {
+      switch(type)
+      {
+        case CornerCrashDefine.characterType.Player: return new PlayerChar(pscreen,pMap);
+				case CornerCrashDefine.characterType.Kaisyain: return new Kaisyain(pscreen, pMap);
+        case CornerCrashDefine.characterType.Onyanoko: return new OnyanokoBase(pscreen,pMap);
+        case CornerCrashDefine.characterType.Onyanoko2: return new Onyanoko2(pscreen,pMap);
+        case CornerCrashDefine.characterType.Yandere: return new Yandere(pscreen,pMap);
+        case CornerCrashDefine.characterType.Uho: return new UhoGoodMan(pscreen,pMap);
+        case CornerCrashDefine.characterType.Police: return new Police(pscreen,pMap);
+      }
+      throw new CornerCrashException( this, 
+                              		     System.Reflection.MethodInfo.GetCurrentMethod(),
+                              		     "未定義のキャラクタータイプが指定されました。");
+    }
+    
+    /// <summary>
+    /// The index is the position in CharTypeString. A name not in the list leaves index equal to
+    /// Length and throws, as do the names with no case here.
+    /// </summary>
+    public Character GenerateChar(string typestr, Screen2DGl pscreen, BGMap pMap)
+    {
+			CharTypeString chartypestr = CharTypeString.getinstance();
+			int index = 0;
+			
+			for (index = 0; index < chartypestr.Length; index++) {
+				if (chartypestr[index] == typestr) {
+					break;
+				}
+			}
+			switch(index)
+			{
+				case 1: return new PlayerChar(pscreen,pMap);
+				case 6: return new Kaisyain(pscreen, pMap);
+				case 2: return new OnyanokoBase(pscreen,pMap);
+				case 3: return new Onyanoko2(pscreen,pMap);
+				case 5: return new UhoGoodMan(pscreen,pMap);
+			}
+			throw new CornerCrashException( this, 
+				System.Reflection.MethodInfo.GetCurrentMethod(),
+				"未定義のキャラクタータイプが指定されました。");
+    }
+  }
+}

@@ -1,0 +1,235 @@
+using Belvedex.Draw;
+using Belvedex.System;
+
+namespace CornerCrash
+{
+	/// <summary>
+	/// Kaisyain の概要の説明です。
+	/// </summary>
+	class Kaisyain : ComCharacter
+	{
+
+		/// <summary>
+		/// Moves 3 px per step and has no chase mode.
+		/// </summary>
+		public Kaisyain(Screen2DGl pscreen,BGMap pMap) : base(pscreen,pMap)
+		{
+			mx = 3;
+			my = 3;
+
+
+		}	
+		
+		public override void LoadSprite()
+		{
+			textureList = KaisyainTexture.getInstance().TextureList;
+			sprite = new BaseSprite( screen, textureList[0] );	// 仮の処理	
+			beforeDirection = 0;
+		}
+
+		/// <summary>
+		/// Random walk: rndnum%30 at 0..3 turns to a new direction, anything higher keeps
+		/// nowdirect.
+		/// </summary>
+		public override void Control()
+		{
+			int rndnum=movernd.Next();
+			rndnum%=30;
+			Character.NowDirection	direction=ConvDirection(rndnum);
+			switch( direction )
+			{
+				case	Character.NowDirection.TOP	:decAnimInterval();MoveToTop();break;
+				case	Character.NowDirection.BOTTOM	:decAnimInterval();MoveToBottom();break;
+				case	Character.NowDirection.LEFT	:decAnimInterval();MoveToLeft();break;
+				case	Character.NowDirection.RIGHT	:decAnimInterval();MoveToRight();break;
+				default : MoveNothing();break;
+			}
+
+			nowdirect = direction;
+		}
+
+		protected override  Character.NowDirection ConvDirection(int move)
+		{
+			if( move > 3 )
+				return nowdirect;
+
+			Character.NowDirection dir=base.ConvDirection(move);
+			return dir;
+		}
+		
+		protected override bool IsXMove(bool isadd)
+		{
+			if( !base.IsXMove(isadd) )
+				
+				return false;
+			
+			return true;
+		}
+		
+		protected override bool IsYMove(bool isadd)
+		{
+			if( !base.IsYMove(isadd) )
+				
+				return false;
+			
+			return true;
+		}
+			 
+		protected bool IsChangeDirection( KaisyainTexture.TEXTURE now )
+		{
+			return KaisyainTexture.IsChangeDirection( now, beforeDirection );
+		}
+
+		private void MoveToTop()
+		{
+			
+			// ---------この方向へアニメーションしてない場合,前に向いてた方向によりアニメーション変更-------
+			if( animinterval <= 0 || IsChangeDirection(KaisyainTexture.TEXTURE.TOP ) )
+			{
+								
+				if( backmvstate == Character.BackMoveSt.MoveR )
+				{
+					sprite.setTexture( textureList[7] );	// 仮の処理
+					beforeDirection = 7;
+					backmvstate = Character.BackMoveSt.MoveL;
+				}
+				else
+				{
+					sprite.setTexture( textureList[8] );	// 仮の処理
+					beforeDirection = 8;
+					backmvstate = Character.BackMoveSt.MoveR;
+				}
+				animinterval = animintervalmax;
+			}
+			// -----------------------------------------------
+			if( IsYMove(false) == false )
+			{
+				return;
+			}
+
+			y -= my;
+		}
+		private void MoveToBottom()
+		{
+
+			// ---------この方向へアニメーションしてない場合,前に向いてた方向によりアニメーション変更-------
+			if( animinterval <= 0 || IsChangeDirection(KaisyainTexture.TEXTURE.BOTTOM ) )
+			{
+				if( backmvstate == Character.BackMoveSt.MoveR )
+				{
+					sprite.setTexture( textureList[1] );	// 仮の処理
+					beforeDirection = 1;
+					backmvstate = Character.BackMoveSt.MoveL;
+				}
+				else
+				{
+					sprite.setTexture( textureList[2] );	// 仮の処理
+					beforeDirection = 2;
+					backmvstate = Character.BackMoveSt.MoveR;
+				}
+				animinterval = animintervalmax;
+			}
+			// -----------------------------------------------
+			if( IsYMove(true) == false )
+			{
+				return;
+			}
+			y += my;
+		}
+		private void MoveToLeft()
+		{
+			
+			// ---------この方向へアニメーションしてない場合,前に向いてた方向によりアニメーション変更-------
+			if( animinterval <= 0 || IsChangeDirection(KaisyainTexture.TEXTURE.LEFT ) )
+			{
+				if( backmvstate == Character.BackMoveSt.MoveR )
+				{
+					sprite.setTexture( textureList[4] );	// 仮の処理
+					beforeDirection = 4;
+					backmvstate = Character.BackMoveSt.MoveL;
+				}
+				else
+				{
+					sprite.setTexture( textureList[5] );	// 仮の処理
+					beforeDirection = 5;
+					backmvstate = Character.BackMoveSt.MoveR;
+				}
+				animinterval = animintervalmax;
+			}
+			// -----------------------------------------------
+			if( IsXMove(false) == false )
+			{
+				return;
+			}
+			x -= mx;
+		}
+		private void MoveToRight()
+		{
+			
+			// ---------この方向へアニメーションしてない場合,前に向いてた方向によりアニメーション変更-------
+			if( animinterval <= 0 || IsChangeDirection(KaisyainTexture.TEXTURE.RIGHT) )
+			{
+				if( backmvstate == Character.BackMoveSt.MoveR )
+				{
+					sprite.setTexture( textureList[10] );	// 仮の処理
+					beforeDirection = 10;
+					backmvstate = Character.BackMoveSt.MoveL;
+				}
+				else
+				{
+					sprite.setTexture( textureList[11] );	// 仮の処理
+					beforeDirection = 11;
+					backmvstate = Character.BackMoveSt.MoveR;
+				}
+				animinterval = animintervalmax;
+			}
+			// -----------------------------------------------
+			if( IsXMove(true) == false )
+			{
+				return;
+			}
+			x += mx;
+		}
+	
+		/// <summary>
+		/// Frame 7 maps to itself, unlike 8, which maps to 6.
+		/// </summary>
+		private void MoveNothing()
+		{
+			backmvstate = Character.BackMoveSt.NoMove;
+			switch( beforeDirection )
+			{
+				case	8	:	beforeDirection = 6; break;
+				case	7	:	beforeDirection = 7; break;
+				case	11	:	beforeDirection = 9; break;
+				case	10	:	beforeDirection = 9; break;
+				case	5	:	beforeDirection = 3; break;
+				case	4	:	beforeDirection = 3; break;
+				case	2	:	beforeDirection = 0; break;
+				case	1	:	beforeDirection = 0; break;
+			}
+			
+			sprite.setTexture( textureList[beforeDirection] );
+		
+			return;
+		}
+
+		/// <summary>
+		/// A touch from an Uho sets isvalid to false for this character.
+		/// </summary>
+		public override void HitofCharNotice(Character charp)
+		{
+			if( charp.CharType == CornerCrashDefine.characterType.Uho )
+			{
+				isvalid=false;
+			}
+
+
+		}
+
+		public override CornerCrashDefine.characterType CharType
+		{
+			get { return CornerCrashDefine.characterType.Kaisyain; }
+		}
+	}
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Drawing;
+using Belvedex.System;
+using Belvedex.Draw;
+
+namespace CornerCrash
+{
+	/// <summary>
+	/// Player textures are cached once; the index order follows TEXTURE with three frames for each
+	/// direction.
+	/// </summary>
+	class PlayerTexture:CharacterTexture
+	{
+		private const string icondir="charimg/icon";
+
+		protected static PlayerTexture instance;
+		public enum TEXTURE
+		{
+			BOTTOM = 0,
+			BOTTOM2,
+			BOTTOM1,
+			LEFT,
+			LEFT2,
+			LEFT1,
+			TOP,
+			TOP2,
+			TOP1,
+			RIGHT,
+			RIGHT2,
+			RIGHT1,
+			MAX
+		}
+
+		public static PlayerTexture getInstance()
+		{
+			string imgdir = "charimg/player";
+			if( instance != null )
+				return instance;
+
+			instance = new PlayerTexture();
+			instance.Load(imgdir);
+			return instance;
+		}
+
+		/// <summary>
+		/// Needs getInstance to have run first, because instance is read directly.
+		/// </summary>
+		public static bool IsChangeDirection( PlayerTexture.TEXTURE now , int past )
+		{
+			return PlayerTexture.instance.IsChangeDirection((int)now, past );
+		}
+
+
+		protected void Load(string imgdir)
+		{
+			textureList=new GlTexture[(int)TEXTURE.MAX];
+			textureList[6]=new GlTexture();
+			textureList[8]=new GlTexture();
+			textureList[7]=new GlTexture();
+			textureList[0]=new GlTexture();
+			textureList[2]=new GlTexture();
+			textureList[1]=new GlTexture();
+			textureList[3]=new GlTexture();
+			textureList[5]=new GlTexture();
+			textureList[4]=new GlTexture();
+			textureList[9]=new GlTexture();
+			textureList[11]=new GlTexture();
+			textureList[10]=new GlTexture();
+			// A fullset.gif is used in place of the twelve separate images when it exists.
+			if(  Util.IsExist( imgdir + "/fullset.gif" ) )
+			{
+				LoadFromBMP(imgdir);
+			}
+			else
+			{
+				LoadFromFile(imgdir);
+			}
+		}
+
+
+		protected void LoadFromFile(string imgdir)
+		{
+			textureList[6].Load(imgdir+"/top.gif");
+			textureList[8].Load(imgdir+"/top1.gif");
+			textureList[7].Load(imgdir+"/top2.gif");
+			textureList[0].Load(imgdir+"/bottom.gif");
+			textureList[2].Load(imgdir+"/bottom1.gif");
+			textureList[1].Load(imgdir+"/bottom2.gif");
+			textureList[3].Load(imgdir+"/left.gif");
+			textureList[5].Load(imgdir+"/left1.gif");
+			textureList[4].Load(imgdir+"/left2.gif");
+			textureList[9].Load(imgdir+"/right.gif");
+			textureList[11].Load(imgdir+"/right1.gif");
+			textureList[10].Load(imgdir+"/right2.gif");
+		}
+
+
+		protected void LoadFromBMP(string imgdir)
+		{
+			Bitmap bp = Util.LoadBmp(imgdir + "/fullset.gif" );
+					
+			// The sheet is 3 columns by 4 rows, so 96x128 gives 32x32 cells; leftover pixels are
+			// cropped.
+			int width =bp.Width/3;
+			int height =bp.Height/4;
+
+			Bitmap elm=null;
+			Graphics elmg=null;
+			Rectangle src=new Rectangle(0,0,width,height);
+			for(int i=0;i<4;i++)
+			{
+				for(int j=0;j<3;j++)
+				{
+					elm = new Bitmap(width,height);
+					elmg=Graphics.FromImage(elm);
+					elmg.DrawImage(bp,src,j*width,i*height,width,height,GraphicsUnit.Pixel);
+						
+					// Row i, column j goes to i*3+j, which matches the TEXTURE order BOTTOM, LEFT,
+					// TOP, RIGHT.
+					textureList[(i*3)+j].SetBitmap( elm );
+					// Disposed straight after SetBitmap, so SetBitmap has to copy the pixels.
+					elm.Dispose();
+					elmg.Dispose();
+				}
+			}
+
+			GC.Collect( 2 );
+		}
+		
+	}
+}
