@@ -1,10 +1,77 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Windows.Forms;
 using Belvedex.System;
 
 namespace CornerCrash
 {
+	/// <summary>
+	/// CSV の読み込み。1行が1リストで、0行目は見出し。
+	/// 引用符で囲んだ項目はカンマと改行を含められ、その中の "" は " 1文字になる。
+	/// </summary>
+	class CSVReaderEx
+	{
+		List<List<string>> csv = new List<List<string>>();
+
+		public void Read(string filename)
+		{
+			// BOM の有無に関わらず UTF-8 として読む
+			string text = Encoding.UTF8.GetString(FileSys.Read(filename)).TrimStart('\uFEFF');
+			List<string> row = new List<string>();
+			StringBuilder field = new StringBuilder();
+			bool quoted = false;
+			bool started = false;
+			for (int i = 0; i < text.Length; i++) {
+				char c = text[i];
+				bool crlf = c == '\r' && i + 1 < text.Length && text[i + 1] == '\n';
+				if (quoted) {
+					if (c == '"' && i + 1 < text.Length && text[i + 1] == '"') {
+						field.Append('"');
+						i++;
+					} else if (c == '"') {
+						quoted = false;
+					} else if (c == '\r') {
+						// 項目内の改行は LF にそろえる
+						field.Append('\n');
+						if (crlf) i++;
+					} else {
+						field.Append(c);
+					}
+				} else if (c == '\r' || c == '\n') {
+					if (crlf) i++;
+					// 空行は行にしない
+					if (started) {
+						row.Add(field.ToString());
+						csv.Add(row);
+					}
+					row = new List<string>();
+					field.Clear();
+					started = false;
+				} else {
+					started = true;
+					if (c == '"') {
+						quoted = true;
+					} else if (c == ',') {
+						row.Add(field.ToString());
+						field.Clear();
+					} else {
+						field.Append(c);
+					}
+				}
+			}
+			if (started) {
+				row.Add(field.ToString());
+				csv.Add(row);
+			}
+		}
+
+		public List<List<string>> CsvData
+		{
+			get { return csv; }
+		}
+	}
+
 	class DataTable : IDisposable
 	{
 		protected List<DataRecord> table;

@@ -10,6 +10,10 @@ namespace CornerCrash
 {
 	class Util
 	{
+		// ウィンドウの大きさ
+		public const int WINDOWSCREENWIDTH = CornerCrashDefine.WINDOW_WIDTH;
+		public const int WINDOWSCREENHEIGHT = CornerCrashDefine.WINDOW_HEIGHT;
+
 		static void GenLoggerInstance()
 		{
 			if( instance == null )
