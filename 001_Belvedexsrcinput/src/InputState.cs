@@ -1,20 +1,23 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Windows.Forms;
 
 namespace Belvedex.Input {
     /// <summary>
     /// The one keyboard and mouse state of the process, fed from the window messages.
-    /// Each key keeps a count of its presses, so a press and release between two snapshots is
-    /// still seen by the next one.
+    /// A press counts as held for at least MinHold ms, as a finger would hold it, so a press
+    /// and release that arrive together are still seen by the next snapshot.
     /// </summary>
     static class InputState {
         const int WM_KEYDOWN = 0x100;
         const int WM_KEYUP = 0x101;
+        const int WM_LBUTTONDOWN = 0x201;
         const int WM_LBUTTONUP = 0x202;
+        const long MinHold = 100;
 
+        static readonly Stopwatch clock = Stopwatch.StartNew();
         static readonly Dictionary<int, bool> down = new Dictionary<int, bool>();
-        static readonly Dictionary<int, int> presses = new Dictionary<int, int>();
-        static int leftReleases;
+        static readonly Dictionary<int, long> pressedAt = new Dictionary<int, long>();
         static bool registered;
 
         class MessageFilter : IMessageFilter {
@@ -22,7 +25,8 @@ namespace Belvedex.Input {
                 switch (m.Msg) {
                     case WM_KEYDOWN: SetKey((int)m.WParam & 0xFFFF, true); break;
                     case WM_KEYUP: SetKey((int)m.WParam & 0xFFFF, false); break;
-                    case WM_LBUTTONUP: ReleaseLeftButton(); break;
+                    case WM_LBUTTONDOWN: SetKey((int)Keys.LButton, true); break;
+                    case WM_LBUTTONUP: SetKey((int)Keys.LButton, false); break;
                 }
                 return false;
             }
@@ -39,29 +43,24 @@ namespace Belvedex.Input {
             Application.AddMessageFilter(new MessageFilter());
         }
 
+        /// <summary>
+        /// The mouse's left button is the key Keys.LButton.
+        /// </summary>
         public static void SetKey(int keycode, bool isdown) {
-            if (isdown && !IsDown(keycode)) {
-                presses[keycode] = Presses(keycode) + 1;
+            bool d;
+            if (isdown && !(down.TryGetValue(keycode, out d) && d)) {
+                pressedAt[keycode] = clock.ElapsedMilliseconds;
             }
             down[keycode] = isdown;
         }
 
-        public static void ReleaseLeftButton() {
-            leftReleases++;
-        }
-
         public static bool IsDown(int keycode) {
             bool d;
-            return down.TryGetValue(keycode, out d) && d;
-        }
-
-        public static int Presses(int keycode) {
-            int n;
-            return presses.TryGetValue(keycode, out n) ? n : 0;
-        }
-
-        public static int LeftReleases {
-            get { return leftReleases; }
+            long at;
+            if (down.TryGetValue(keycode, out d) && d) {
+                return true;
+            }
+            return pressedAt.TryGetValue(keycode, out at) && clock.ElapsedMilliseconds - at < MinHold;
         }
     }
 }

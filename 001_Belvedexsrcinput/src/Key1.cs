@@ -15,7 +15,6 @@ namespace Belvedex.Input {
     /// </summary>
     public class Key1 {
         readonly Dictionary<int, List<int>> buttons = new Dictionary<int, List<int>>();
-        readonly Dictionary<int, int> seen = new Dictionary<int, int>();
         readonly HashSet<int> press = new HashSet<int>();
         readonly HashSet<int> pull = new HashSet<int>();
 
@@ -36,7 +35,6 @@ namespace Belvedex.Input {
                 buttons[button] = new List<int>();
             }
             buttons[button].Add(keycode);
-            seen[keycode] = InputState.Presses(keycode);
         }
 
         public void Update() {
@@ -44,9 +42,7 @@ namespace Belvedex.Input {
             foreach (KeyValuePair<int, List<int>> button in buttons) {
                 bool now = false;
                 foreach (int keycode in button.Value) {
-                    // A key counts while held, and also when it was pressed since the last Update.
-                    now |= InputState.IsDown(keycode) || InputState.Presses(keycode) != seen[keycode];
-                    seen[keycode] = InputState.Presses(keycode);
+                    now |= InputState.IsDown(keycode);
                 }
                 if (now && !press.Contains(button.Key)) {
                     pull.Add(button.Key);

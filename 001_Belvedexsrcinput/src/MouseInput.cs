@@ -9,12 +9,11 @@ namespace Belvedex.Input {
             LEFT_BTN,
         }
 
-        int seen;
+        bool leftDown;
         bool leftLeave;
 
         public MouseInput() {
             InputState.Register();
-            seen = InputState.LeftReleases;
         }
 
         /// <summary>
@@ -24,10 +23,14 @@ namespace Belvedex.Input {
         }
 
         public void Update() {
-            leftLeave = InputState.LeftReleases != seen;
-            seen = InputState.LeftReleases;
+            bool now = InputState.IsDown((int)Keys.LButton);
+            leftLeave = leftDown && !now;
+            leftDown = now;
         }
 
+        /// <summary>
+        /// True at the Update where the left button was released.
+        /// </summary>
         public bool IsLeave(Button button) {
             return leftLeave;
         }

@@ -127,10 +127,10 @@ namespace CornerCrash
 				px += (int)( (Math.Abs(pX - px) / (pX - px)) * (Math.Abs(pX - px) / framecnt));
 				py += (int)( (Math.Abs(pY - py) / (pY - py)) * (Math.Abs(pY - py) / framecnt));
 			} else if (Math.Abs((int)pX - px) > Math.Abs(pX - px) / framecnt) {
-				px += (int)((Math.Abs(pX - px) / (pX - px)) * ((pX - px) / framecnt));
+				px += (int)((Math.Abs(pX - px) / (pX - px)) * (Math.Abs(pX - px) / framecnt));
 				py = (int)pY;
 			} else if (Math.Abs((int)pY - py) > Math.Abs(pY - py) / framecnt) {
-				py += (int)( (Math.Abs(pY - py) / (pY - py)) * ((pY - py) / framecnt));
+				py += (int)( (Math.Abs(pY - py) / (pY - py)) * (Math.Abs(pY - py) / framecnt));
 				px = (int)pX;
 			} else {
 				px = (int)pX;

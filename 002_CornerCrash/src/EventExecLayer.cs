@@ -264,6 +264,7 @@ namespace CornerCrash
                 msgstart = 0;
                 dispmsg = "";
                 execevtrec_comp = false;
+                framecounter = 0;
             }
             if(evtrec == null) return;
             // The message is built only after the image window has finished opening, so its text

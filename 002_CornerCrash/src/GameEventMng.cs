@@ -145,13 +145,13 @@ namespace CornerCrash
             }
 
             // コピーしたレコードを追加
-            evttable.Add(rec);
+            evttable.Add(CopyRecord(rec));
 
             // 次の条件
             while ((rec = mastertbl.getNextRecord(stage)) != null)
             {
                 // コピーしたレコードを追加
-                evttable.Add(rec);
+                evttable.Add(CopyRecord(rec));
             } // while ((rec = mastertbl.getNextRecord(stage)) != null)
 
             // イベントＩＤ順に並べ替え
@@ -164,6 +164,17 @@ namespace CornerCrash
 
         } // public void Init(Int32 stage, PlayerChar playerchar, CharacterLayer chlayer
 
+
+        // レコードのコピー（enable を書き換えても条件定義テーブルは変わらない）
+        private static DataRecord CopyRecord(DataRecord src)
+        {
+            DataRecord rec = new DataRecord();
+            foreach (String key in src.defkeys)
+            {
+                rec[key] = src[key];
+            }
+            return rec;
+        }
 
         /*
          * 草条件定義テーブル初期化

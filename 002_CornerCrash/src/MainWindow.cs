@@ -73,9 +73,9 @@ namespace CornerCrash
 	            FileSys.AddArchiver(FileArchiverSingleton.getInstance().Archiver);
 			}
 			ClientSize = new System.Drawing.Size(800,600);
-            window = new Win32Window(MainScreen.Handle);
-            // Window is created over the picture box handle and cast to the 2D GL variant; the
-            // screen is taken from it.
+            window = new Win32Window2DGl(MainScreen.Handle);
+            // Window is created over the picture box handle as the 2D GL variant; the screen is
+            // taken from it.
             screen = ((Win32Window2DGl)window).Screen;
             screen.SetClearColor(0,0,0);
 
@@ -152,6 +152,9 @@ namespace CornerCrash
             // the full set.
             player.setCharacters(charlayer.Characters);
             
+            //視界制限レイヤ（キャラクターレイヤのリストを共有）
+            BlindLayer blindlayer = new BlindLayer(screen,charlayer.Characters);
+
             EffectLayer efLayer = EffectLayer.getInstance();
             efLayer.Init(screen);
 
@@ -159,6 +162,7 @@ namespace CornerCrash
             // draw over earlier ones.
             LayerList.Add(bglayer);
             LayerList.Add(charlayer);
+            LayerList.Add(blindlayer);
             LayerList.Add(evcLayer);
             LayerList.Add(gplayer);
             LayerList.Add(limittimer);
@@ -307,8 +311,8 @@ namespace CornerCrash
 										"保有するキャラクターレイヤが生成前です。" );
 							}
 							BlindLayer bl = (BlindLayer)LayerList[i];
-							bl.InitPos();
 							bl.Characters = charlayer.Characters;
+							bl.InitPos();
 						}
 					}
 					
