@@ -14,7 +14,7 @@ namespace CornerCrash.Tests
 			FileArchiverZip.PassStatic = "test-pass";
 			using (ZipOutputStream zip = new ZipOutputStream(File.Create("testarc.zip"))) {
 				zip.Password = FileArchiverZip.PassStatic;
-				zip.PutNextEntry(new ZipEntry("testarc/conf/limittimes.txt"));
+				zip.PutNextEntry(new ZipEntry("testarc/eventdata/zipped.csv"));
 				byte[] data = Encoding.ASCII.GetBytes("60\n");
 				zip.Write(data, 0, data.Length);
 			}
@@ -23,9 +23,9 @@ namespace CornerCrash.Tests
 					FileSys.ConcatPath("testarc", FileSys.GetPureFileName("testarc")));
 				FileSys.AddArchiver(FileArchiverSingleton.getInstance().Archiver);
 
-				Assert.True(Util.IsExist("conf/limittimes.txt"));
+				Assert.True(Util.IsExist("eventdata/zipped.csv"));
 				Assert.False(Util.IsExist("conf/none.txt"));
-				Assert.Equal("60\n", Encoding.ASCII.GetString(FileSys.Read("conf/limittimes.txt")));
+				Assert.Equal("60\n", Encoding.ASCII.GetString(FileSys.Read("eventdata/zipped.csv")));
 			} finally {
 				FileArchiverSingleton.getInstance().Archiver = null;
 				File.Delete("testarc.zip");

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
 using System.IO;
@@ -38,13 +37,6 @@ namespace Belvedex.Draw {
         public Screen2DGl(IntPtr handle) {
             this.handle = handle;
             g = Graphics.FromImage(back);
-        }
-
-        /// <summary>
-        /// The back buffer, as the next Update shows it.
-        /// </summary>
-        public Bitmap BackBuffer {
-            get { return back; }
         }
 
         public void SetClearColor(int r, int gr, int b) {
