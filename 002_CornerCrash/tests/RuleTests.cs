@@ -204,6 +204,51 @@ namespace CornerCrash.Tests
 		}
 
 		[Fact]
+		public void Bump_PoliceOpensItsEventAndTheYandereAddsBlood()
+		{
+			using (Game g = new Game()) {
+				g.StartStage1();
+				Character police = g.Layer<CharacterLayer>().Characters.Find(c => c.CharType == CornerCrashDefine.characterType.Police);
+				police.x = g.Player.x; police.y = g.Player.y;
+				g.TickUntil(GameState.Mode.EVENT, 3);
+				Assert.Equal("policehit", Game.Get<DataRecord>(g.Layer<EventExecLayer>(), "evtrec")["eventid"]);
+			}
+			using (Game g = new Game()) {
+				g.StartStage1();
+				g.Player.x = 680; g.Player.y = 568;
+				g.TickUntil(GameState.Mode.CLEAR, 3);
+				g.Tick(2);
+				g.Press(Keys.Space);
+				g.ClickUntil(GameState.Mode.STGSTART);
+				g.Press(Keys.Space);
+				g.TickUntil(GameState.Mode.MAIN);
+				Character yandere = g.Layer<CharacterLayer>().Characters.Find(c => c.UniqCharType == CornerCrashDefine.characterType.Yandere);
+				yandere.x = g.Player.x; yandere.y = g.Player.y;
+				g.TickUntil(GameState.Mode.EVENT, 3);
+				g.Tick();
+				Assert.Equal("yandere", Game.Get<DataRecord>(g.Layer<EventExecLayer>(), "evtrec")["eventid"]);
+				Assert.Equal(Effect.EffectType.BLOOD, Game.Get<Effect.EffectType>(Game.Get<Effect>(EffectLayer.getInstance(), "task"), "type"));
+			}
+		}
+
+		[Fact]
+		public void StoryRunOut_GameClearReturnsToTheTitle()
+		{
+			using (Game g = new Game()) {
+				g.StartStage1();
+				g.Player.x = 680; g.Player.y = 568;
+				g.TickUntil(GameState.Mode.CLEAR, 3);
+				g.Tick(2);
+				// As if the story had no part left for this stage.
+				Game.Set(SinarioEngine.getInstance(), "enable", false);
+				g.Press(Keys.Space);
+				g.TickUntil(GameState.Mode.TITLE, 5);
+				Assert.Equal(1, GameState.getInstance().stage);
+				Assert.True(SinarioEngine.getInstance().Enable);
+			}
+		}
+
+		[Fact]
 		public void EventTypes_CharputAddsACharacterAndFlagoperationSetsAndClears()
 		{
 			using (Game g = new Game()) {
