@@ -133,6 +133,17 @@ namespace CornerCrash.Tests
 			TickUntil(GameState.Mode.MAIN);
 		}
 
+		/// <summary>
+		/// Puts the player on the goal (the same cell on both maps) and waits out the clear
+		/// screen's first frames, which let one key go by.
+		/// </summary>
+		public void ReachGoal()
+		{
+			Player.x = 680; Player.y = 568;
+			TickUntil(GameState.Mode.CLEAR, 3);
+			Tick(2);
+		}
+
 		public static void Release(params Keys[] keys)
 		{
 			foreach (Keys k in keys) InputState.SetKey((int)k, false);

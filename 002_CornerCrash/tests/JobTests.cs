@@ -146,10 +146,7 @@ namespace CornerCrash.Tests
 		{
 			using (Game g = new Game()) {
 				g.StartStage1();
-				g.Player.x = 680; g.Player.y = 568;
-				g.TickUntil(GameState.Mode.CLEAR, 3);
-				// The clear screen lets one key go by.
-				g.Tick(2);
+				g.ReachGoal();
 				g.Press(Keys.Space);
 				Assert.Equal(2, GameState.getInstance().stage);
 				g.ClickUntil(GameState.Mode.STGSTART);
@@ -166,9 +163,7 @@ namespace CornerCrash.Tests
 			using (Game g = new Game()) {
 				g.StartStage1();
 				for (int stage = 1; stage <= 2; stage++) {
-					g.Player.x = 680; g.Player.y = 568;
-					g.TickUntil(GameState.Mode.CLEAR, 3);
-					g.Tick(2);
+					g.ReachGoal();
 					g.Press(Keys.Space);
 					if (stage == 1) {
 						g.ClickUntil(GameState.Mode.STGSTART);

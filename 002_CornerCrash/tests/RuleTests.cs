@@ -77,9 +77,7 @@ namespace CornerCrash.Tests
 			using (Game g = new Game()) {
 				g.StartStage1();
 				GameEventMng.getInstance().charHitNotice(CornerCrashDefine.characterType.Onyanoko);
-				g.Player.x = 680; g.Player.y = 568;
-				g.TickUntil(GameState.Mode.CLEAR, 3);
-				g.Tick(2);
+				g.ReachGoal();
 				g.Press(Keys.Space);
 				g.ClickUntil(GameState.Mode.STGSTART);
 				string text = Game.Get<StringBuilder>(SinarioEngine.getInstance(), "disptxt").ToString();
@@ -215,9 +213,7 @@ namespace CornerCrash.Tests
 			}
 			using (Game g = new Game()) {
 				g.StartStage1();
-				g.Player.x = 680; g.Player.y = 568;
-				g.TickUntil(GameState.Mode.CLEAR, 3);
-				g.Tick(2);
+				g.ReachGoal();
 				g.Press(Keys.Space);
 				g.ClickUntil(GameState.Mode.STGSTART);
 				g.Press(Keys.Space);
@@ -236,9 +232,7 @@ namespace CornerCrash.Tests
 		{
 			using (Game g = new Game()) {
 				g.StartStage1();
-				g.Player.x = 680; g.Player.y = 568;
-				g.TickUntil(GameState.Mode.CLEAR, 3);
-				g.Tick(2);
+				g.ReachGoal();
 				// As if the story had no part left for this stage.
 				Game.Set(SinarioEngine.getInstance(), "enable", false);
 				g.Press(Keys.Space);
