@@ -39,7 +39,7 @@ namespace CornerCrash
     
     /// <summary>
     /// The index is the position in CharTypeString. A name not in the list leaves index equal to
-    /// Length and throws, as do the names with no case here.
+    /// Length and throws.
     /// </summary>
     public Character GenerateChar(string typestr, Screen2DGl pscreen, BGMap pMap)
     {
@@ -57,7 +57,9 @@ namespace CornerCrash
 				case 6: return new Kaisyain(pscreen, pMap);
 				case 2: return new OnyanokoBase(pscreen,pMap);
 				case 3: return new Onyanoko2(pscreen,pMap);
+				case 4: return new Yandere(pscreen,pMap);
 				case 5: return new UhoGoodMan(pscreen,pMap);
+				case 7: return new Police(pscreen,pMap);
 			}
 			throw new CornerCrashException( this, 
 				System.Reflection.MethodInfo.GetCurrentMethod(),

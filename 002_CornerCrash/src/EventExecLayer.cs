@@ -520,6 +520,14 @@ namespace CornerCrash
 
         
         /// <summary>
+        /// charputで置くキャラクターのマップ
+        /// </summary>
+        public BGMap Map
+        {
+            set { map = value; }
+        }
+
+        /// <summary>
         /// レイヤー種別
         /// </summary>
         public override LayerType Type

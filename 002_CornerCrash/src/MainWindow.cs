@@ -314,6 +314,10 @@ namespace CornerCrash
 							bl.Characters = charlayer.Characters;
 							bl.InitPos();
 						}
+						
+						if(LayerList[i].Type == BaseLayer.LayerType.EVENTEXEC) {
+							((EventExecLayer)LayerList[i]).Map = map;
+						}
 					}
 					
 					// GameState.stage already holds NextStage, set when the clear screen was

@@ -263,6 +263,31 @@ namespace CornerCrash.Tests
 		}
 
 		[Fact]
+		public void Charput_PutsPoliceAndYandereAndTheCurrentStagesMap()
+		{
+			using (Game g = new Game()) {
+				g.StartStage1();
+				DataRecord put = Game.Get<EventTbl>(g.Layer<EventExecLayer>(), "evttable").getEventRecord("putgirl");
+				List<Character> chars = g.Layer<CharacterLayer>().Characters;
+				foreach (CornerCrashDefine.characterType type in new[] { CornerCrashDefine.characterType.Police, CornerCrashDefine.characterType.Yandere }) {
+					put["chartype"] = type.ToString();
+					GameEventMng.getInstance().EventExecRequest("putgirl");
+					g.Tick(4);
+					Assert.Equal(type, chars[chars.Count - 1].UniqCharType);
+				}
+				g.ReachGoal();
+				g.Press(Keys.Space);
+				g.ClickUntil(GameState.Mode.STGSTART);
+				g.Press(Keys.Space);
+				g.TickUntil(GameState.Mode.MAIN);
+				chars = g.Layer<CharacterLayer>().Characters;
+				GameEventMng.getInstance().EventExecRequest("putgirl");
+				g.Tick(4);
+				Assert.Same(Game.Get<BGMap>(g.Window, "map"), Game.Get<BGMap>(chars[chars.Count - 1], "bgmap"));
+			}
+		}
+
+		[Fact]
 		public void Stamina_DashCostsMoreAndAnEmptyPlayerWaitsForRecovery()
 		{
 			using (Game g = new Game()) {
