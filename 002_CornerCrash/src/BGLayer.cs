@@ -105,6 +105,9 @@ namespace CornerCrash
 						// Each chip value must index BG.Part, within 0 to Part.Length-1.
 						if (BG.Map[j][i]>=BG.Part.Length||BG.Map[j][i]<0)
 						{
+							g.Dispose();
+							BGBitmap.Dispose();
+							BGBitmap = null;
                             throw new CornerCrashException(this, System.Reflection.MethodBase.GetCurrentMethod(), "マップチップの値 "+BG.Map[ j ][ i ]+"は範囲外です。");
 						}
 
@@ -144,8 +147,8 @@ namespace CornerCrash
 				CnvCharPointToBasePoint();
 			}
 
-			bg.sprite.x = bg.x;
-			bg.sprite.y = bg.y;
+			bg.sprite.x = bg.x - basex;
+			bg.sprite.y = bg.y - basey;
 		}
 
 		/// <summary>

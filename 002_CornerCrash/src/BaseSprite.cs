@@ -66,13 +66,11 @@ namespace CornerCrash
         public void Draw()
         {
             if(enable){
-                screen.Blt(texture,_x,_y);
-                // The null check runs after Blt, so Blt has already been called with a null
-                // texture by the time the exception is thrown.
                 if(texture == null) {
                     throw new CornerCrashException(this, System.Reflection.MethodBase.GetCurrentMethod(), 
                         "テクスチャーへの参照が設定されていません。" );
                 }
+                screen.Blt(texture,_x,_y);
             }
         }
         

@@ -122,14 +122,14 @@ namespace CornerCrash
 			}
 
 			// Eases the mask toward the target by a sixth of the gap each frame; e.g. a gap of 186
-			// moves 31 pixels. When an axis is closer than one step it snaps to the target.
-			if (Math.Abs((int)pX - px) > Math.Abs(pX - px) / framecnt && Math.Abs((int)pY - py) > Math.Abs(pY - py) / framecnt) {
+			// moves 31 pixels. When an axis is closer than six pixels it snaps to the target.
+			if (Math.Abs((int)pX - px) >= framecnt && Math.Abs((int)pY - py) >= framecnt) {
 				px += (int)( (Math.Abs(pX - px) / (pX - px)) * (Math.Abs(pX - px) / framecnt));
 				py += (int)( (Math.Abs(pY - py) / (pY - py)) * (Math.Abs(pY - py) / framecnt));
-			} else if (Math.Abs((int)pX - px) > Math.Abs(pX - px) / framecnt) {
+			} else if (Math.Abs((int)pX - px) >= framecnt) {
 				px += (int)((Math.Abs(pX - px) / (pX - px)) * (Math.Abs(pX - px) / framecnt));
 				py = (int)pY;
-			} else if (Math.Abs((int)pY - py) > Math.Abs(pY - py) / framecnt) {
+			} else if (Math.Abs((int)pY - py) >= framecnt) {
 				py += (int)( (Math.Abs(pY - py) / (pY - py)) * (Math.Abs(pY - py) / framecnt));
 				px = (int)pX;
 			} else {

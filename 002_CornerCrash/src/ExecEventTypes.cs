@@ -64,7 +64,7 @@ namespace CornerCrash
                     return rec[key];
                 }
 
-                throw new CornerCrashException(this, MethodInfo.GetCurrentMethod(), "rec からの変換先の型指定が不正です : 型 : " + type.GetType());
+                throw new CornerCrashException(this, MethodInfo.GetCurrentMethod(), "rec からの変換先の型指定が不正です : 型 : " + type);
             }
             set
             {
@@ -80,7 +80,7 @@ namespace CornerCrash
                 }
                 else
                 {
-                    throw new CornerCrashException(this, MethodInfo.GetCurrentMethod(), "rec へ代入する値の型が不正です : 型 : " + type.GetType());
+                    throw new CornerCrashException(this, MethodInfo.GetCurrentMethod(), "rec へ代入する値の型が不正です : 型 : " + type);
                 }
             }
         }

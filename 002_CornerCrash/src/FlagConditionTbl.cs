@@ -185,10 +185,10 @@ namespace CornerCrash
 			int cnt = 0;
 
 			for (int i = 0; i < expression.Length; i++){
-				if ((expression[i].ToString() == " ") || (expression[i].ToString() == "=") || (expression[i].ToString() == ">") || (expression[i].ToString() == "<") || (expression[i].ToString() == "!")){
+				if (!bret && ((expression[i].ToString() == " ") || (expression[i].ToString() == "=") || (expression[i].ToString() == ">") || (expression[i].ToString() == "<") || (expression[i].ToString() == "!"))){
 					bret = true;
 					cnt = int.Parse(expression.Substring(0, i));
-					expression = expression.Substring(i);
+					expression = expression.Substring(i).Trim();
 				}
 				if (bret){
 					switch (expression){

@@ -44,13 +44,14 @@ namespace CornerCrash
 		}
 
 		/// <summary>
-		/// Copies the bitmap into a new one but not the path, so ResumeImage on the copy throws.
+		/// Copies the bitmap into a new one and keeps the path, so the copy can be resumed too.
 		/// </summary>
 		public ImageLayerInfo(ImageLayerInfo src)
 		{
 			this.x = src.x;
 			this.y = src.y;
 			this.image = new Bitmap(src.image);
+			this.path = src.path;
 		}
 
 		public void LoadImage(String imgpath)
@@ -78,7 +79,7 @@ namespace CornerCrash
 			if (this.path == null){
 				throw new CornerCrashException(this, System.Reflection.MethodBase.GetCurrentMethod(), "イメージのパスが保存されていないため、復元できません。");
 			}
-			// Loads again without disposing any existing image.
+			ReleaseImage();
 			this.image = Util.LoadBmp(this.path);
 		}
 	

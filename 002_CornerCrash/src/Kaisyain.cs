@@ -192,7 +192,7 @@ namespace CornerCrash
 		}
 	
 		/// <summary>
-		/// Frame 7 maps to itself, unlike 8, which maps to 6.
+		/// Frames 7 and 8 map to 6, the upward standing frame.
 		/// </summary>
 		private void MoveNothing()
 		{
@@ -200,7 +200,7 @@ namespace CornerCrash
 			switch( beforeDirection )
 			{
 				case	8	:	beforeDirection = 6; break;
-				case	7	:	beforeDirection = 7; break;
+				case	7	:	beforeDirection = 6; break;
 				case	11	:	beforeDirection = 9; break;
 				case	10	:	beforeDirection = 9; break;
 				case	5	:	beforeDirection = 3; break;

@@ -131,6 +131,7 @@ namespace CornerCrash
                     g.Dispose();
                 }
             }
+            fullBitmap.Dispose();
             GC.Collect( GC.MaxGeneration );
         }
         #endregion

@@ -52,9 +52,8 @@ namespace CornerCrash
 				return;
 			}
 
-			// The seconds suffix is appended before formatting, so the argument is a string and
-			// the d3 padding is not applied to it.
-			this.texture = this.fontrp.GetTexture(String.Format("残り時間：{0:d" + this.fontcount.ToString() + "}", LimitTimes.getInstance().CurTime + "秒"), 0);
+			// The time is padded to fontcount digits, e.g. 86 shows as 086.
+			this.texture = this.fontrp.GetTexture(String.Format("残り時間：{0:d" + this.fontcount.ToString() + "}秒", LimitTimes.getInstance().CurTime), 0);
 
 			this.screen.Blt(this.texture, this.fontwidth / 2, this.fontwidth / 2);
 

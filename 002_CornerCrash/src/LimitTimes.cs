@@ -28,6 +28,9 @@ namespace CornerCrash
 		}
 		public static LimitTimes getInstance(string filename)
 		{
+			if (Util.IsExist(filename) == false) {
+				throw new System.IO.FileNotFoundException("指定したファイルが見つかりません。", filename);
+			}
 			// Loading the same file again throws. A different file replaces the instance and
 			// disposes the old one.
 			if (instance != null) {
@@ -38,13 +41,8 @@ namespace CornerCrash
 					instance.Dispose();
 				}
 			}
-			// The new instance is assigned before the file check, so if the file is missing,
-			// getInstance() returns an empty table.
 			instance = new LimitTimes();
 
-			if (Util.IsExist(filename) == false) {
-				throw new System.IO.FileNotFoundException("指定したファイルが見つかりません。", filename);
-			}
 			byte[] barr = null;
 			barr = FileSys.Read(filename);
 			string[] lines = Util.CnvByteArrayToStr(barr).Split("\n".ToCharArray());

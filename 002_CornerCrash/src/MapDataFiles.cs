@@ -142,7 +142,7 @@ namespace CornerCrash
 		
 		public MapDataFile AddDataFile(string mapdir, string mapdatapath, string chdatapath, string mvdatapath)
 		{
-			MapDataFile data = new MapDataFile(basepath, mapdatapath, chdatapath, mvdatapath);
+			MapDataFile data = new MapDataFile(mapdir, mapdatapath, chdatapath, mvdatapath);
 			datafiles.Add(data);
 			return data;
 		}

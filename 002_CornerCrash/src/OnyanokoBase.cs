@@ -74,8 +74,8 @@ namespace CornerCrash
 			spmodey = n.Length - 1;
 			noPointTimeCnt = 0;
 			IsSpecialPoint = false;
-			// Starting at zero rather than counting up avoids a special hit at start-up.
-			SpeciaPointlTimeCnt = 0;//初期化時に一度当たり判定を行い特殊当たりになってしまうのを回避
+			// Starting past LOWPNT, as after a long time without a hit, makes the first hit a plain one.
+			SpeciaPointlTimeCnt = (int)spTimeCnt.LOWPNT + 1;//初期化時に一度当たり判定を行い特殊当たりになってしまうのを回避
 			addpoint = (int)addPoint.DEFAULT;
 			nowdirect = NowDirection.BOTTOM;
 			stopinterval = 0;
@@ -341,7 +341,7 @@ namespace CornerCrash
 			//----------------- 方向に対応した立ちポジを一時保管しておく ---------------
 			switch (beforeDirection) {
 				case 8 : beforeDirection = 6;break;
-				case 7 : beforeDirection = 7;break;
+				case 7 : beforeDirection = 6;break;
 				case 11 : beforeDirection = 9;break;
 				case 10 : beforeDirection = 9;break;
 				case 5 : beforeDirection = 3;break;

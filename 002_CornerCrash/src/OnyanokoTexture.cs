@@ -143,6 +143,7 @@ namespace CornerCrash
                     g.Dispose();
                 }
             }
+            fullBitmap.Dispose();
             GC.Collect(GC.MaxGeneration);
         }
         #endregion

@@ -133,6 +133,7 @@ namespace CornerCrash
 					elmg.Dispose();
 				}
 			}
+			bp.Dispose();
 
 			GC.Collect( 2 );
 		}

@@ -88,8 +88,14 @@ namespace CornerCrash
 			// heading.
 			move %= 30;
 			NowDirection cdirect = ConvDirection(move);
-			// The result is not used; the call only looks for the player.
+			// Seeing the player ahead starts a chase of ChaseTimeMax frames.
 			int distance = MonitoringPlayer(nowdirect);
+			if (distance >= 0 && ChaseTime <= 0){
+				ChaseTime = ChaseTimeMax;
+			}
+			if (ChaseTime > 0){
+				ChaseTime--;
+			}
 			setSpeedMode();
 			switch(cdirect){
 			case NowDirection.TOP:
@@ -208,12 +214,15 @@ namespace CornerCrash
 			List<Character> hitchars;
 
 			chkIsinBoxAreaNextPos(x, y, out hitchars);
+			noHitTimeCnt--;
+			if (noHitTimeCnt < 0){
+				noHitTimeCnt = 0;
+			}
 
 			foreach(Character ch in hitchars){
 				switch(ch.CharType){
 				case CornerCrashDefine.characterType.Player:
-					// noHitTimeCnt gates repeat hits; it counts down by one for each character
-					// touched.
+					// noHitTimeCnt gates repeat hits; it counts down by one each frame.
 					if(this.noHitTimeCnt == 0){
 						String evtstr = HitEvtDefTbl.getInstance().EventSearch(UniqCharType, false);
 						// Falls back to the default police hit event when no table row matches.
@@ -227,10 +236,6 @@ namespace CornerCrash
 						noHitTimeCnt = (int)noHitTime.DEFAULT;
 					}
 					break;
-				}
-				noHitTimeCnt--;
-				if (noHitTimeCnt < 0){
-					noHitTimeCnt = 0;
 				}
 			}
 		}

@@ -125,7 +125,8 @@ namespace CornerCrash
 					gpx.Dispose();
 				}
 			}
-			// Forces a full collection to free the twelve temporary bitmaps and the sheet.
+			wholeimage.Dispose();
+			// Forces a full collection to free the twelve temporary bitmaps.
 			System.GC.Collect(2);
 		}
 	}

@@ -37,7 +37,11 @@ namespace CornerCrash
             Stream reader = FileSys.OpenRead(filename);
             byte[] readbyte = new byte[reader.Length];
 
-            reader.Read(readbyte, 0, (int)reader.Length);
+            int total = 0, n;
+            while (total < readbyte.Length && (n = reader.Read(readbyte, total, readbyte.Length - total)) > 0)
+            {
+                total += n;
+            }
             reader.Close();
 
             return readbyte;

@@ -535,8 +535,7 @@ namespace CornerCrash
 
             // トランジションの作成
             this.transtime = time;
-            // The fade runs from now. getBlendAlpha divides by transtime, so a time of 0 gives a
-            // division by zero once the timer has advanced.
+            // The fade runs from now. A time of 0 ends it at the first advance of the timer.
             this.transTimer.Reset();
         }
 
@@ -572,7 +571,7 @@ namespace CornerCrash
             {
                 // For example, with transtime 1000 and Time 500 this gives 127. The multiplication
                 // comes before the division so integer division does not truncate to 0.
-                alpha = this.transTimer.Time * 255 / this.transtime;
+                alpha = this.transtime > 0 ? this.transTimer.Time * 255 / this.transtime : 255;
             }
             if (alpha > 255)
             {
@@ -733,7 +732,7 @@ namespace CornerCrash
                     continue;
                 }
                 // =を見つける（無ければ異常データ）
-                if ((i = this.curSinario.sinario.IndexOf('=', end)) == -1)
+                if ((i = this.curSinario.sinario.IndexOf('=', end)) == -1 || i > this.curSinario.sinario.IndexOf(SinarioEngine.etagch, end))
                 {
                     throw new CornerCrashException(this, System.Reflection.MethodBase.GetCurrentMethod(), "タグ名" + tag_nam + "のパラメータの区切り記号が見つかりません。");
                 }
@@ -1174,7 +1173,7 @@ namespace CornerCrash
                         else
                         {
                             // ;だけ > EOF
-                            i = this.curSinario.sinario.Length - 2;
+                            i = this.curSinario.sinario.Length - 1;
                         }
                         break;
 

@@ -61,7 +61,7 @@ namespace CornerCrash
 	    /// <summary>
 	    /// Returns the index of the next tag-end character at or after i, skipping tag-end
 	    /// characters inside double-quoted values. A quote preceded by the escape character does
-	    /// not close a value. Throws if no tag-end character remains. If i is already at or past
+	    /// not close a value. Throws if no tag-end character remains or a quoted value is never closed. If i is already at or past
 	    /// the end, i is returned unchanged.
 	    /// </summary>
 	    public static int findTagEnd(int i, string sinario)
@@ -106,6 +106,10 @@ namespace CornerCrash
 				    if((sinario[i] == SinarioEngine.dquote)
 					    && (sinario[i-1] != SinarioEngine.escape))
 					    break;
+			    }
+			    if(i >= sinario.Length)
+			    {
+				    throw new CornerCrashException(instance, MethodInfo.GetCurrentMethod(), "タグが閉じられていません。");
 			    }
 		    }
 		    

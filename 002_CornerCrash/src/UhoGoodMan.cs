@@ -246,6 +246,12 @@ namespace CornerCrash
 		{
 			List<Character> hitChars;
 			chkIsinBoxAreaNextPos(x,y,out hitChars);
+			// Counts down once per frame, never below 0.
+			noHitTimeCnt--;
+			if(noHitTimeCnt<0)
+			{
+				noHitTimeCnt=0;
+			}
 					
 			foreach(Character chg in hitChars)
 			{
@@ -288,12 +294,6 @@ namespace CornerCrash
 					chg.negGamePoint((int)negPoint.DEFAULT);
 					LimitTimes.getInstance().DecCurTime(decTime);
 					noHitTimeCnt=(int)noHitTime.DEFAULT;
-				}
-				// Counts down once per overlapping character, never below 0.
-				noHitTimeCnt--;
-				if(noHitTimeCnt<0)
-				{
-					noHitTimeCnt=0;
 				}
 			}
 		}
@@ -430,8 +430,8 @@ namespace CornerCrash
 		}
 	
 		/// <summary>
-		/// Swaps a walking frame for the standing frame of that direction: 8 becomes 6, 11/10
-		/// become 9, 5/4 become 3 and 2/1 become 0. Frame 7 stays as it is.
+		/// Swaps a walking frame for the standing frame of that direction: 8/7 become 6, 11/10
+		/// become 9, 5/4 become 3 and 2/1 become 0.
 		/// </summary>
 		private void MoveNothing()
 		{
@@ -439,7 +439,7 @@ namespace CornerCrash
 			switch( beforeDirection )
 			{
 				case	8	:	beforeDirection = 6; break;
-				case	7	:	beforeDirection = 7; break;
+				case	7	:	beforeDirection = 6; break;
 				case	11	:	beforeDirection = 9; break;
 				case	10	:	beforeDirection = 9; break;
 				case	5	:	beforeDirection = 3; break;

@@ -122,6 +122,7 @@ namespace CornerCrash
 					g.Dispose();
 				}
 			}
+			sprite.Dispose();
 			
 			GC.Collect(2);
 		}

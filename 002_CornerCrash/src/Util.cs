@@ -181,6 +181,7 @@ namespace CornerCrash
 		{
 			Graphics g=Graphics.FromImage(screen);
 			g.DrawImage(bmp, x, y, bmp.Width, bmp.Height);
+			g.Dispose();
 			return screen;
 		}
 		/// <summary>
@@ -199,6 +200,8 @@ namespace CornerCrash
 			Graphics g=Graphics.FromImage(screen);
 			g.DrawImage(bmp,new System.Drawing.Rectangle(x, y, bmp.Width, bmp.Height), 0, 0, bmp.Width, bmp.Height,
 				GraphicsUnit.Pixel, iAttr);
+			g.Dispose();
+			iAttr.Dispose();
 			return screen;
 		}
 

@@ -458,15 +458,15 @@ namespace CornerCrash
             // (for example 8 for TOP).
             backmvstate = BackMoveSt.NoMove;
             
-            // Maps walk frames to standing frames: 1 and 2 to 0, 4 and 5 to 3, 10 and 11 to 9, 8
-            // to 6. Any other index is shown as it stands.
+            // Maps walk frames to standing frames: 1 and 2 to 0, 4 and 5 to 3, 10 and 11 to 9, 7
+            // and 8 to 6. Any other index is shown as it stands.
             switch (beforeDirection)
             {
                 case 8:
                     beforeDirection = 6;
                     break;
                 case 7:
-                    beforeDirection = 7;
+                    beforeDirection = 6;
                     break;
                 case 11:
                     beforeDirection = 9;

@@ -83,6 +83,10 @@ namespace CornerCrash
 					eq.Dispose();
 				}
 				taskq.Clear();
+				if ( task != null )
+				{
+					task.Dispose();
+				}
 				task = null;
 				return;
 			}

@@ -134,6 +134,18 @@ namespace CornerCrash.Tests
 		}
 
 		/// <summary>
+		/// From play on stage 1 through the goal and the story to play on stage 2.
+		/// </summary>
+		public void StartStage2()
+		{
+			ReachGoal();
+			Press(Keys.Space);
+			ClickUntil(GameState.Mode.STGSTART);
+			Press(Keys.Space);
+			TickUntil(GameState.Mode.MAIN);
+		}
+
+		/// <summary>
 		/// Puts the player on the goal (the same cell on both maps) and waits out the clear
 		/// screen's first frames, which let one key go by.
 		/// </summary>

@@ -79,7 +79,7 @@ namespace CornerCrash.Tests
 				PlayerChar p = g.PlaceForBump(464, 304, Character.NowDirection.BOTTOM, 448, 336);
 				g.TickUntil(GameState.Mode.EVENT, 3);
 				Assert.Equal(1, GameEventMng.getInstance().RefHitCounters(CornerCrashDefine.characterType.Onyanoko));
-				Assert.Equal(1600, p.GamePoint);
+				Assert.Equal(1100, p.GamePoint);
 				Assert.Equal("firsthit", Game.Get<DataRecord>(g.Layer<EventExecLayer>(), "evtrec")["eventid"]);
 			}
 		}

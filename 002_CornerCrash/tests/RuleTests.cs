@@ -55,6 +55,7 @@ namespace CornerCrash.Tests
 				Assert.True(flags.ExecExpression("3>=", 2));
 				Assert.False(flags.ExecExpression("3<", 2));
 				Assert.True(flags.ExecExpression(" 1== ", 1));
+				Assert.True(flags.ExecExpression("3 >=", 2));
 				Assert.False(flags.ExecExpression("2!=", 2));
 				Assert.Throws<CornerCrashException>(() => flags.ExecExpression("2", 2));
 
@@ -132,6 +133,15 @@ namespace CornerCrash.Tests
 			Assert.Throws<CornerCrashException>(() => new MapDataFiles(dir, "", two, one, mv).ReadMapFiles());
 			Assert.Throws<CornerCrashException>(() => new MapDataFiles(dir, "", one, one, TempFile("v.txt\nv.txt\n")).ReadMapFiles());
 			Assert.Throws<FileNotFoundException>(() => new MapDataFiles(dir, "", TempFile("none.txt\n"), one, mv).ReadMapFiles());
+
+			// Extra maps: the lists in ex/m1, the maps in ex/m1/maps.
+			string ex = dir + "ex";
+			Directory.CreateDirectory(Path.Combine(ex, "m1", "maps"));
+			File.WriteAllText(Path.Combine(ex, "m1", "maps", "m.txt"), "0002\n");
+			File.WriteAllText(Path.Combine(ex, "m1", "list.txt"), "m.txt\n");
+			MapDataFiles exfiles = new MapDataFiles("nowhere", ex, one, one, mv);
+			exfiles.ReadExMapFiles("m1", "maps", "list.txt", "list.txt", "list.txt");
+			Assert.Equal(new[] { 0, 2 }, exfiles[0].getCnvMapData()[0]);
 		}
 
 		[Fact]
@@ -180,6 +190,37 @@ namespace CornerCrash.Tests
 		}
 
 		[Fact]
+		public void Scenario_ZeroTimeFadeEndsAndAClosingCommentIsNotShown()
+		{
+			using (Game g = new Game()) {
+				SinarioEngine sse = SinarioEngine.getInstance();
+				Game.Get<CurrentSinario>(sse, "curSinario").sinario = "[fadein time=0][wt];note";
+				Game.Set(sse, "curtxtpnt", 0);
+				sse.Start();
+				System.Threading.Thread.Sleep(20);
+				sse.Control();
+				Assert.False(Game.Get<bool>(sse, "istranswait"));
+				Game.Set(sse, "fetch", true);
+				sse.Control();
+				Assert.False(sse.Enable);
+				Assert.Equal("", Game.Get<StringBuilder>(sse, "disptxt").ToString());
+			}
+		}
+
+		[Fact]
+		public void Uho_ImmunityAfterAHitCountsDownEachFrame()
+		{
+			using (Game g = new Game()) {
+				g.StartStage1();
+				g.StartStage2();
+				Character uho = g.Layer<CharacterLayer>().Characters.Find(c => c.CharType == CornerCrashDefine.characterType.Uho);
+				Game.Set(uho, "noHitTimeCnt", 300);
+				g.Tick(10);
+				Assert.Equal(290, Game.Get<int>(uho, "noHitTimeCnt"));
+			}
+		}
+
+		[Fact]
 		public void Bump_FromBehindCostsPointsAndNoPointsOffACorner()
 		{
 			using (Game g = new Game()) {
@@ -213,11 +254,7 @@ namespace CornerCrash.Tests
 			}
 			using (Game g = new Game()) {
 				g.StartStage1();
-				g.ReachGoal();
-				g.Press(Keys.Space);
-				g.ClickUntil(GameState.Mode.STGSTART);
-				g.Press(Keys.Space);
-				g.TickUntil(GameState.Mode.MAIN);
+				g.StartStage2();
 				Character yandere = g.Layer<CharacterLayer>().Characters.Find(c => c.UniqCharType == CornerCrashDefine.characterType.Yandere);
 				yandere.x = g.Player.x; yandere.y = g.Player.y;
 				g.TickUntil(GameState.Mode.EVENT, 3);
@@ -275,11 +312,7 @@ namespace CornerCrash.Tests
 					g.Tick(4);
 					Assert.Equal(type, chars[chars.Count - 1].UniqCharType);
 				}
-				g.ReachGoal();
-				g.Press(Keys.Space);
-				g.ClickUntil(GameState.Mode.STGSTART);
-				g.Press(Keys.Space);
-				g.TickUntil(GameState.Mode.MAIN);
+				g.StartStage2();
 				chars = g.Layer<CharacterLayer>().Characters;
 				GameEventMng.getInstance().EventExecRequest("putgirl");
 				g.Tick(4);
