@@ -61,8 +61,8 @@ namespace CornerCrash
 	    /// <summary>
 	    /// Returns the index of the next tag-end character at or after i, skipping tag-end
 	    /// characters inside double-quoted values. A quote preceded by the escape character does
-	    /// not close a value. Throws if no tag-end character remains or a quoted value is never closed. If i is already at or past
-	    /// the end, i is returned unchanged.
+	    /// not close a value. Throws if no tag-end character remains or a quoted value is never
+	    /// closed. If i is already at or past the end, i is returned unchanged.
 	    /// </summary>
 	    public static int findTagEnd(int i, string sinario)
 	    {
