@@ -75,7 +75,7 @@ namespace CornerCrash
 			characters.Add( character );
 		}
 
-		public void setRealPoint( Character charcter )
+		public void setRealPoint( Character character )
 		{
 			if ( basePointChar != null )
 			{
@@ -83,8 +83,8 @@ namespace CornerCrash
 			}
 
 			// Converts map coordinates to screen coordinates using the current view origin.
-			charcter.sprite.x = charcter.x - basex;
-			charcter.sprite.y = charcter.y - basey;
+			character.sprite.x = character.x - basex;
+			character.sprite.y = character.y - basey;
 		}
 
 		/// <summary>

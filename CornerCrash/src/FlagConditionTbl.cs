@@ -105,11 +105,11 @@ namespace CornerCrash
 		/// フラグ文字列を、UP/DownFlags用に改行で分割して返す。
 		/// BOM付きでテキストファイルを作成してしまったときに、エラーが出るので、分割後の各要素をTrimしている。
 		/// </summary>
-		/// <param name="flagfiled">フラグのフィールド値</param>
+		/// <param name="flagfield">フラグのフィールド値</param>
 		/// <returns>分割後の文字配列。</returns>
-		public static String[] getFlags(String flagfiled)
+		public static String[] getFlags(String flagfield)
 		{
-			String[] ret = flagfiled.Split("\n".ToCharArray());
+			String[] ret = flagfield.Split("\n".ToCharArray());
 
 			for(int i = 0; i < ret.Length; i++){
 				ret[i] = ret[i].Trim();

@@ -14,7 +14,7 @@ namespace CornerCrash
     class GameEventMng
     {
         // イベントＩＤ
-        public const string StagegEndID = "stageend";           // ステージクリアイベント
+        public const string StageEndID = "stageend";           // ステージクリアイベント
         public const string GameOverID = "gameover";            // ゲームオーバーイベント
         public const string UhoHitID = "uhohit";            // 鵜ヒットイベント
         public const string PoliceHitID = "policehit";            // ポリスヒットイベント
@@ -243,7 +243,7 @@ namespace CornerCrash
             if (player.CurPosOfBGType == BGMap.BGType.GOAL)
             {
                 // The goal ends the stage before any table event is checked.
-                eventlayer.EventExecRequest(GameEventMng.StagegEndID);
+                eventlayer.EventExecRequest(GameEventMng.StageEndID);
                 return;
             } // if
 
@@ -387,7 +387,7 @@ namespace CornerCrash
                     // イベント次第の場合
                     if (evttable[i]["execevent"] == "0")
                     {
-                        eventlayer.EventExecRequest(GameEventMng.StagegEndID);
+                        eventlayer.EventExecRequest(GameEventMng.StageEndID);
                     }
                     else
                     {

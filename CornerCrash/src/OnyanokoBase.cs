@@ -28,7 +28,7 @@ namespace CornerCrash
 		/// <summary>
 		/// Pixel speed per frame indexed by speedMode: attack 10, flee 6, default 4, low 2, stop 0.
 		/// </summary>
-		protected int[] n = {10 , 6 , 4 , 2 , 0};
+		protected int[] speeds = {10 , 6 , 4 , 2 , 0};
 		
 		protected int noPointTimeCnt;
 		
@@ -44,7 +44,7 @@ namespace CornerCrash
 			LOWPNT = 2100,
 		}
 		
-		protected int SpeciaPointlTimeCnt;
+		protected int SpecialPointTimeCnt;
 
 		protected bool IsSpecialPoint;
 
@@ -70,12 +70,12 @@ namespace CornerCrash
 		}
 		public OnyanokoBase(Screen2DGl pscreen, BGMap pMap) :base(pscreen,pMap)
 		{
-			spmodex = n.Length - 1;
-			spmodey = n.Length - 1;
+			spmodex = speeds.Length - 1;
+			spmodey = speeds.Length - 1;
 			noPointTimeCnt = 0;
 			IsSpecialPoint = false;
 			// Starting past LOWPNT, as after a long time without a hit, makes the first hit a plain one.
-			SpeciaPointlTimeCnt = (int)spTimeCnt.LOWPNT + 1;//初期化時に一度当たり判定を行い特殊当たりになってしまうのを回避
+			SpecialPointTimeCnt = (int)spTimeCnt.LOWPNT + 1;//初期化時に一度当たり判定を行い特殊当たりになってしまうのを回避
 			addpoint = (int)addPoint.DEFAULT;
 			nowdirect = NowDirection.BOTTOM;
 			stopinterval = 0;
@@ -186,7 +186,7 @@ namespace CornerCrash
 			}
 			if ( IsSpecialPoint ) {
 				// After 2100 frames without a hit the special state ends.
-				if ((++SpeciaPointlTimeCnt) > (int)spTimeCnt.LOWPNT) {
+				if ((++SpecialPointTimeCnt) > (int)spTimeCnt.LOWPNT) {
 					IsSpecialPoint = false;
 				}
 			}
@@ -383,12 +383,12 @@ namespace CornerCrash
 				this.spmodex = (int)speedMode.DEFAULT; 
 				this.spmodey = (int)speedMode.DEFAULT;
 			}
-			if (spmodex > n.Length -1 || spmodey > n.Length -1) {
+			if (spmodex > speeds.Length -1 || spmodey > speeds.Length -1) {
 				throw new CornerCrashException(this, System.Reflection.MethodInfo.GetCurrentMethod(), "speedmodeの値が範囲外です。");
 			}
 			
-			mx = n[spmodex];
-			my = n[spmodey];
+			mx = speeds[spmodex];
+			my = speeds[spmodey];
 		}
 
 		/// <summary>
@@ -504,15 +504,15 @@ namespace CornerCrash
 				noPointTimeCnt = attackTimeMax;
 				//---------------- 接触ポイント加算 ---------------
 				IsSpecialPoint = true;//特殊なポイント獲得フラグをON
-				if (SpeciaPointlTimeCnt <= (int)spTimeCnt.HIGHPNT)
+				if (SpecialPointTimeCnt <= (int)spTimeCnt.HIGHPNT)
 				{
 					// addpoint carries over between hits, so quick repeated hits build up: 100,
 					// then 600, 1100 and so on.
 					addpoint += 500;
-				}else if (SpeciaPointlTimeCnt <= (int)spTimeCnt.MIDDLEPNT ){
+				}else if (SpecialPointTimeCnt <= (int)spTimeCnt.MIDDLEPNT ){
 					addpoint += 200;
 				}
-				else if (SpeciaPointlTimeCnt <= (int)spTimeCnt.LOWPNT ){
+				else if (SpecialPointTimeCnt <= (int)spTimeCnt.LOWPNT ){
 					addpoint += 100;
 				}
 				else{addpoint = 100;}
@@ -525,7 +525,7 @@ namespace CornerCrash
 					GameEventMng.getInstance().EventExecRequest(eventid);
 				}
 				player.addGamePoint(addpoint);
-				SpeciaPointlTimeCnt = 0;
+				SpecialPointTimeCnt = 0;
 			}
 		}
 		

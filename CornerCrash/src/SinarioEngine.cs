@@ -1110,8 +1110,8 @@ namespace CornerCrash
             String ctmp = "";
             // Wrap width is 800/24-2 = 31. The character that reaches the width is appended with a
             // '\n', so a line holds 32 characters.
-            int e = (800 / this.fontwidth);
-            e -= 2;
+            int dispcnt = (800 / this.fontwidth);
+            dispcnt -= 2;
             this.isbreak = false;
             int i, j;
 
@@ -1178,7 +1178,7 @@ namespace CornerCrash
                         break;
 
                     default:
-                        if (this.fontcnt >= e)
+                        if (this.fontcnt >= dispcnt)
                         {
                             this.disptxt.Append(this.curSinario.sinario[i]);
                             this.disptxt.Append("\n");

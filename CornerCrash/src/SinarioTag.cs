@@ -52,7 +52,7 @@ namespace CornerCrash
 	    /// Every handler passes instance to CornerCrashException, so this must run before any
 	    /// handler can throw.
 	    /// </summary>
-	    private static void GenLoggerInstance()
+	    private static void GenInstance()
 	    {
 		    if(instance == null)
 			    instance = new SinarioTag();
@@ -66,7 +66,7 @@ namespace CornerCrash
 	    /// </summary>
 	    public static int findTagEnd(int i, string sinario)
 	    {
-		    GenLoggerInstance();
+		    GenInstance();
 		    
 		    int dquoteIndex = i;
 		    int tagendIndex = i;
@@ -125,7 +125,7 @@ namespace CornerCrash
 		    , ref CurrentSinario sinarioinfo
 		    , ref Stack<CurrentSinario> stack)
 	    {
-		    GenLoggerInstance();
+		    GenInstance();
 		    
 		    switch(name)
 		    {
@@ -246,7 +246,7 @@ namespace CornerCrash
 			    int ind = tmp.IndexOf(":");
 			    
 			    string next_file = null;
-			    string next_stage = null;
+			    string next_section = null;
 			    
 			    // "b.txt:intro" gives file "b.txt" and section "intro". "b.txt:" gives an empty
 			    // section. "intro" keeps the current file.
@@ -256,16 +256,16 @@ namespace CornerCrash
 				    
 				    if(ind < tmp.Length-1)
 				    {
-					    next_stage = tmp.Substring(ind+1);
+					    next_section = tmp.Substring(ind+1);
 				    }
 				    else
 				    {
-					    next_stage = "";
+					    next_section = "";
 				    }
 			    }
 			    else
 			    {
-				    next_stage = tmp;
+				    next_section = tmp;
 			    }
 			    
 			    if(next_file != null)
@@ -273,10 +273,10 @@ namespace CornerCrash
 				    sinarioinfo.file = next_file;
 			    }
 			    
-			    // next_stage is never null after parsing, so the section is always replaced.
-			    if(next_stage != null)
+			    // next_section is never null after parsing, so the section is always replaced.
+			    if(next_section != null)
 			    {
-				    sinarioinfo.section = next_stage;
+				    sinarioinfo.section = next_section;
 			    }
 			    
 			    // Return points from the old stage's sections are discarded, so endsection in the
@@ -337,7 +337,7 @@ namespace CornerCrash
 			    }
 			    
 			    string file = elm["storage"];
-			    string name2 = elm["layer"];
+			    string layername = elm["layer"];
 			    SinarioEngine.Page page = SinarioEngine.Page.Fore;
 			    
 			    if(elm.ContainsKey("page"))
@@ -388,7 +388,7 @@ namespace CornerCrash
 				    }
 			    }
 			    
-			    SinarioEngine.getInstance().LoadLayer(name2, file, x, y, page);
+			    SinarioEngine.getInstance().LoadLayer(layername, file, x, y, page);
 			    
 			    return index;
 		    }
@@ -401,10 +401,10 @@ namespace CornerCrash
 			    , ref CurrentSinario sinarioinfo
 			    , ref Stack<CurrentSinario> stack)
 		    {
-			    string name2 = null;
+			    string layername = null;
 			    if(elm.ContainsKey("layer"))
 			    {
-				    name2 = elm["layer"];
+				    layername = elm["layer"];
 			    }
 			    
 			    SinarioEngine.Page page = SinarioEngine.Page.Fore;
@@ -421,13 +421,13 @@ namespace CornerCrash
 				    }
 			    }
 			    
-			    if(name2 == null)
+			    if(layername == null)
 			    {
 				    SinarioEngine.getInstance().ClearLayers(page);
 			    }
 			    else
 			    {
-				    SinarioEngine.getInstance().ClearLayer(name2, page);
+				    SinarioEngine.getInstance().ClearLayer(layername, page);
 			    }
 			    
 			    return index;

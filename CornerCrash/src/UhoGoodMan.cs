@@ -109,12 +109,12 @@ namespace CornerCrash
 				rndnum %=30;
 				Character.NowDirection	direction=ConvDirection(rndnum);
 							
-				int monitoringPlayerDistans;
+				int monitoringPlayerDistance;
 
-				monitoringPlayerDistans=MonitoringPlayer(nowdirect) ;
+				monitoringPlayerDistance=MonitoringPlayer(nowdirect) ;
 				// Sight distance 0..79 px in the facing direction starts a chase of 150 frames; a
 				// running chase is never restarted.
-				if( monitoringPlayerDistans >=0 && monitoringPlayerDistans < 80 && ChaseTime <= 0 )
+				if( monitoringPlayerDistance >=0 && monitoringPlayerDistance < 80 && ChaseTime <= 0 )
 				{
 					ChaseTime=ChaseTimeMax;
 

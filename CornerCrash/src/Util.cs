@@ -14,7 +14,7 @@ namespace CornerCrash
 		public const int WINDOWSCREENWIDTH = CornerCrashDefine.WINDOW_WIDTH;
 		public const int WINDOWSCREENHEIGHT = CornerCrashDefine.WINDOW_HEIGHT;
 
-		static void GenLoggerInstance()
+		static void GenInstance()
 		{
 			if( instance == null )
 			{
@@ -160,7 +160,7 @@ namespace CornerCrash
 		/// <returns>読み込んだビットマップファイルを返す</returns>
 		public static Bitmap LoadBmp(string path)
 		{
-			GenLoggerInstance();
+			GenInstance();
 			// A missing file throws CornerCrashException here, so the read below only runs for a
 			// file that exists.
 			if( !IsExist(path))
