@@ -138,7 +138,7 @@ namespace CornerCrash
         {
             get {
                 if(texture == null) return 0;
-                return (int)(texture.Width);
+                return texture.Width;
             }
         }
         
@@ -149,7 +149,7 @@ namespace CornerCrash
         {
             get {
                 if(texture == null) return 0;
-                return (int)(texture.Height);
+                return texture.Height;
             }
         }
         

@@ -64,8 +64,6 @@ namespace CornerCrash
 		{
 			int r,g,b,a;
 
-			//----------------- 描画対象オブジェクト（プレイヤー）
-			Character character;
 			//----------------- 現在フレームのマスク位置
 			double pX = 0 , pY = 0;
 
@@ -77,8 +75,8 @@ namespace CornerCrash
 			}
 			//----------------- もし、プレイヤーの情報が無かったら-----
 			if (basePointChar == null) {
-				foreach (Character temp in this.characters) {
-					character = temp;
+				//----------------- 描画対象オブジェクト（プレイヤー）
+				foreach (Character character in this.characters) {
 					if (character.CharType == CornerCrashDefine.characterType.Player) {
 						basePointChar = character;
 					}
@@ -137,9 +135,8 @@ namespace CornerCrash
 				py = (int)pY;
 			}
 			//----------------- プレイヤーのフォーカスされていない、キャラクターを非表示にする。
-			foreach (Character tempchar in this.characters)
+			foreach (Character character in this.characters)
 			{
-				character = tempchar;
 				if( character.CharType == CornerCrashDefine.characterType.Player ){
 					continue;
 				}

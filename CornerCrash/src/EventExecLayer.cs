@@ -170,8 +170,7 @@ namespace CornerCrash
                     EventImageWindow.getInstance().openWindow(evtrec["imgfile"]);
                     break;
                 case "charput":
-                    Character chr;
-                    chr = CharacterFactory.getInstance().GenerateChar(
+                    Character chr = CharacterFactory.getInstance().GenerateChar(
                             evtrec["chartype"],screen,map);
                     // setx and sety are read as Int32 values from the event record.
                     chr.setMapPosition((int)evtrec["setx",TypeCode.Int32],(int)evtrec["sety",TypeCode.Int32]);
@@ -429,8 +428,7 @@ namespace CornerCrash
                     // At most five lines are drawn, each 1.5 font heights apart; with a 24 px font
                     // that is 36 px per line.
                     for(int i=0; i < 5; i++) {
-                        int cnvend = 0;
-                        cnvend = dispmsg.IndexOf("\n",cnvstart);
+                        int cnvend = dispmsg.IndexOf("\n",cnvstart);
                         // An empty line (two newlines in a row) or running off the end of the text
                         // stops drawing.
                         if(cnvstart == cnvend || dispmsg.Length <= cnvstart) {

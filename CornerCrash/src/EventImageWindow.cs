@@ -76,7 +76,7 @@ namespace CornerCrash
             }
             // Shows the middle band of the image, centred on y=250. At height 100, rows 100 to 200
             // are drawn at y=200.
-            rect.SetRect(0, (float)((300 - nowheight) / 2), 800, (float)((300 - nowheight) / 2 + nowheight));
+            rect.SetRect(0, (300 - nowheight) / 2, 800, (300 - nowheight) / 2 + nowheight);
             screen.Blt(texture, 0, 100 + (300 - nowheight) / 2, rect);
 
             if (nowheight == 300)
@@ -99,7 +99,7 @@ namespace CornerCrash
             {
                 nowheight = 0;
             }
-            rect.SetRect(0, (float)((300 - nowheight) / 2), 800, (float)((300 - nowheight) / 2 + nowheight));
+            rect.SetRect(0, (300 - nowheight) / 2, 800, (300 - nowheight) / 2 + nowheight);
             screen.Blt(texture, 0, 100 + (300 - nowheight) / 2, rect);
 
             if (nowheight == 0)

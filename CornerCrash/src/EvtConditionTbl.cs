@@ -52,7 +52,7 @@ namespace CornerCrash
 			}
 			recpt = i + 1;
 			
-			return (DataRecord)table[i];
+			return table[i];
 		}
 
 		/// <summary>
@@ -73,7 +73,7 @@ namespace CornerCrash
 			}
 			recpt = i + 1;
 			
-			return (DataRecord)table[i];
+			return table[i];
 		}
   }
 }

@@ -82,7 +82,7 @@ namespace CornerCrash
             instance = new GameEventMng();
 
             // 判定用乱数の生成
-            instance.ExecRnd = new Random(unchecked((int)System.Environment.TickCount));
+            instance.ExecRnd = new Random(System.Environment.TickCount);
 
             instance.mastertbl = table;
 

@@ -35,8 +35,7 @@ namespace CornerCrash
 			for (int i = 0; i < src.layers.Count; i++) {
 				// Each layer is copied through ImageLayerInfo's copy constructor and the bitmap
 				// through new Bitmap, so the copy does not share those objects with the source.
-				ImageLayerInfo info = new ImageLayerInfo(src[src.layers[i]]);
-				Add(src.layers[i], info);
+				Add(src.layers[i], new ImageLayerInfo(src[src.layers[i]]));
 				layerno = src.layerno;
 			}
 			image = new Bitmap(src.image);

@@ -53,8 +53,7 @@ namespace CornerCrash
 			if( move > 3 )
 				return nowdirect;
 
-			Character.NowDirection dir=base.ConvDirection(move);
-			return dir;
+			return base.ConvDirection(move);
 		}
 		
 		protected override bool IsXMove(bool isadd)

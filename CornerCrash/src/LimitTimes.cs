@@ -43,9 +43,7 @@ namespace CornerCrash
 			}
 			instance = new LimitTimes();
 
-			byte[] barr = null;
-			barr = FileSys.Read(filename);
-			string[] lines = Util.CnvByteArrayToStr(barr).Split("\n".ToCharArray());
+			string[] lines = Util.CnvByteArrayToStr(FileSys.Read(filename)).Split("\n".ToCharArray());
 			foreach (string text in lines) {
 				// Reading stops at the first empty line. A line with a trailing CR would make
 				// int.Parse throw.

@@ -27,28 +27,22 @@ namespace CornerCrash
 			if (Util.IsExist(mapdatapath) == false) {
 				throw new System.IO.FileNotFoundException("指定したファイルが見つかりません。", mapdatapath);
 			}	
-			byte[] barr = null;
-			barr = FileSys.Read(mapdatapath);
 			// The file is split on LF only, so any CR stays at the end of each line.
-			return Util.CnvByteArrayToStr(barr).Split("\n".ToCharArray());
+			return Util.CnvByteArrayToStr(FileSys.Read(mapdatapath)).Split("\n".ToCharArray());
 		}
 		public string[] getChMapData()
 		{
 			if (Util.IsExist(chardatapath) == false) {
 				throw new System.IO.FileNotFoundException("指定したファイルが見つかりません。", chardatapath);
 			}
-			byte[] barr = null;
-			barr = FileSys.Read(chardatapath);
-			return Util.CnvByteArrayToStr(barr).Split("\n".ToCharArray());
+			return Util.CnvByteArrayToStr(FileSys.Read(chardatapath)).Split("\n".ToCharArray());
 		}
 		public string[] getMoveMapData()
 		{
 			if (Util.IsExist(mvdatapath) == false) {
 				throw new System.IO.FileNotFoundException("指定したファイルが見つかりません。", mvdatapath);
 			}
-			byte[] barr = null;
-			barr = FileSys.Read(mvdatapath);
-			return Util.CnvByteArrayToStr(barr).Split("\n".ToCharArray());
+			return Util.CnvByteArrayToStr(FileSys.Read(mvdatapath)).Split("\n".ToCharArray());
 		}
 
 		public int[][] getCnvMapData()

@@ -434,9 +434,9 @@ namespace CornerCrash
             {
                 if (this.forelayers.IsSet(key))
                 {
-                    ((ImageLayerInfo)this.forelayers[key]).x = x;
-                    ((ImageLayerInfo)this.forelayers[key]).y = y;
-                    ((ImageLayerInfo)this.forelayers[key]).LoadImage(imagepath);
+                    this.forelayers[key].x = x;
+                    this.forelayers[key].y = y;
+                    this.forelayers[key].LoadImage(imagepath);
                 }else
                 {
                     this.forelayers.Add(key, new ImageLayerInfo(imagepath, x, y));
@@ -452,9 +452,9 @@ namespace CornerCrash
             {
                 if (this.backlayers.IsSet(key))
                 {
-                    ((ImageLayerInfo)this.backlayers[key]).x = x;
-                    ((ImageLayerInfo)this.backlayers[key]).y = y;
-                    ((ImageLayerInfo)this.backlayers[key]).LoadImage(imagepath);
+                    this.backlayers[key].x = x;
+                    this.backlayers[key].y = y;
+                    this.backlayers[key].LoadImage(imagepath);
                 }
                 else
                 {
@@ -1113,7 +1113,7 @@ namespace CornerCrash
             int dispcnt = (800 / this.fontwidth);
             dispcnt -= 2;
             this.isbreak = false;
-            int i, j;
+            int i;
 
             for (i = this.curtxtpnt; i < this.curSinario.sinario.Length; i++)
             {
@@ -1206,8 +1206,7 @@ namespace CornerCrash
             else
             {
                 this.curSinario = this.sinariostack.Pop();
-                i = this.curSinario.pnt;
-                this.curtxtpnt = i;
+                this.curtxtpnt = this.curSinario.pnt;
             }
         }
 

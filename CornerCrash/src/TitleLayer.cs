@@ -86,12 +86,10 @@ namespace CornerCrash
 			if(titletexture == null || msgtexture == null)
 				return;
 			
-			Surface surface = null;
-			
 			// The text is rendered only on the first draw and reused afterwards.
 			if(!titletexture.Loaded)
 			{
-				titletexture.SetSurface( surface = font.DrawBlendedUnicode(title) );
+				titletexture.SetSurface( font.DrawBlendedUnicode(title) );
 			}
 			
 			// Centering assumes an 800x600 screen and characters fontwidth wide. "Corner Crash!!"
@@ -103,7 +101,7 @@ namespace CornerCrash
 			
 			if(!msgtexture.Loaded)
 			{
-				msgtexture.SetSurface( surface = smallfont.DrawBlendedUnicode(message) );
+				msgtexture.SetSurface( smallfont.DrawBlendedUnicode(message) );
 			}
 			
 			// Placed below the title: y = (600-18+144)/2 = 363.

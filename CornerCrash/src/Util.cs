@@ -44,8 +44,7 @@ namespace CornerCrash
 			// Because the loader adds a trailing "\n", the split always yields one empty final
 			// element.
 			string[] linestr =mapdatastr.Split("\n".ToCharArray());
-			int[][] mapdata = CnvMapDataFromStr(linestr);
-			return mapdata;
+			return CnvMapDataFromStr(linestr);
 		}
 
 
@@ -173,8 +172,7 @@ namespace CornerCrash
 			{
 				Buff = FileSys.Read(path);
 			}
-			Bitmap bp = new System.Drawing.Bitmap( new MemoryStream(Buff) );
-			return bp;
+			return new System.Drawing.Bitmap( new MemoryStream(Buff) );
 		}
 
 		public static Bitmap LoadBmp(Bitmap screen, Bitmap bmp, int x, int y)

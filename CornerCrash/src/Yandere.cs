@@ -179,8 +179,7 @@ namespace CornerCrash
             }
 
             // 待機方向
-            NowDirection dir = ComCharacter.ConvDirectionStatic(move);
-            return dir;
+            return ComCharacter.ConvDirectionStatic(move);
         } // ConvDirection
 
 		protected override bool IsXMove(bool isadd){
