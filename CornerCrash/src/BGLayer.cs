@@ -64,7 +64,7 @@ namespace CornerCrash
 			MapContext.SetOffset(0f, 0f);
 			// Map size in pixels, with the column count taken from row 0. Ten columns by eight
 			// rows gives 1120x896.
-			base.Init(BG.Map[0].Length*112, BG.Map.Length*112);
+			base.Init(BG.Map[0].Length*BGMap.MAPCHIP_WIDTH, BG.Map.Length*BGMap.MAPCHIP_HEIGHT);
 		}
 
 		/// <summary>
@@ -95,7 +95,7 @@ namespace CornerCrash
 			if ( BGTexture == null )
 			{
 				BGTexture = new GlTexture();
-				BGBitmap = new Bitmap( x*112, y * 112 );
+				BGBitmap = new Bitmap( x*BGMap.MAPCHIP_WIDTH, y * BGMap.MAPCHIP_HEIGHT );
 
 				Graphics g = Graphics.FromImage( BGBitmap );
 				for ( int j = 0; j < y; ++j )
@@ -113,12 +113,12 @@ namespace CornerCrash
 
 						// Parts are shared between cells, so each part's x and y end up at the
 						// last cell that used it.
-						BG.Part[ BG.Map [ j ][ i ] ].x = i * 112;
-						BG.Part[ BG.Map[ j ][ i ] ].y = j * 112;
+						BG.Part[ BG.Map [ j ][ i ] ].x = i * BGMap.MAPCHIP_WIDTH;
+						BG.Part[ BG.Map[ j ][ i ] ].y = j * BGMap.MAPCHIP_HEIGHT;
 						g.DrawImage( BG.Part[ BG.Map[ j ][ i ] ].Bmp,
 										BG.Part[ BG.Map[ j ][ i ] ].x,
 										BG.Part[ BG.Map[ j ][ i ] ].y ,
-										112, 112 );
+										BGMap.MAPCHIP_WIDTH, BGMap.MAPCHIP_HEIGHT );
 					}
 				}
 			

@@ -169,22 +169,22 @@ namespace CornerCrash
 				}
 				// Left edge minus the step. A negative value is stopped above, because integer
 				// division would round it toward tile 0.
-				mapx = chkx / 112;
+				mapx = chkx / BGMap.MAPCHIP_WIDTH;
 			}
 			else {
 				// プラス方向
 				chkx = x + sprite.width + mx;
 				// Tile column of the right edge after the step. Going past the map width blocks
 				// the move.
-				if (chkx / 112 >= bgmap.Map[0].Length) {
+				if (chkx / BGMap.MAPCHIP_WIDTH >= bgmap.Map[0].Length) {
 					return false;
 				}
-				mapx = chkx / 112;
+				mapx = chkx / BGMap.MAPCHIP_WIDTH;
 			}
 			// Rows from mid-height down to the feet. For example, y=200 and height 96 give rows 2
 			// to 2.
-			int chky1 = (y + sprite.height) / 112;
-			int chky2 = (y + sprite.height / 2) / 112;
+			int chky1 = (y + sprite.height) / BGMap.MAPCHIP_HEIGHT;
+			int chky2 = (y + sprite.height / 2) / BGMap.MAPCHIP_HEIGHT;
 			for (int i = chky2; i <= chky1; i++) {
 				if (bgmap.BGTypes[bgmap.Map[i][mapx]] == BGMap.BGType.BLOCK) {
 					return false;
@@ -205,22 +205,22 @@ namespace CornerCrash
 				if (chky < 0) {
 					return false;
 				}
-				mapy = chky / 112;
+				mapy = chky / BGMap.MAPCHIP_HEIGHT;
 			}
 			else {
 				// プラス方向
 				chky = y + sprite.height + my;
-				if (chky / 112 >= bgmap.Map.Length) {
+				if (chky / BGMap.MAPCHIP_HEIGHT >= bgmap.Map.Length) {
 					return false;
 				}
 
-				mapy = chky / 112;
+				mapy = chky / BGMap.MAPCHIP_HEIGHT;
 			}
 			// chky is not read again after this line, so the added half height does not affect the
 			// result.
 			chky += sprite.height / 2;
-			int chkx1 = (x + sprite.width) / 112;
-			int chkx2 = x / 112;
+			int chkx1 = (x + sprite.width) / BGMap.MAPCHIP_WIDTH;
+			int chkx2 = x / BGMap.MAPCHIP_WIDTH;
 			// Checks every tile column the sprite spans between its left and right edges.
 			for (int i = chkx2; i <= chkx1; i++) {
 				if (bgmap.BGTypes[bgmap.Map[mapy][i]] == BGMap.BGType.BLOCK) {
@@ -332,13 +332,13 @@ namespace CornerCrash
 			get {
 				// A sprite that straddles a tile edge on either axis reports OVERLAP and does not
 				// read the map.
-				if (x / 112 != (x + sprite.width) / 112) {
+				if (x / BGMap.MAPCHIP_WIDTH != (x + sprite.width) / BGMap.MAPCHIP_WIDTH) {
 					return BGMap.BGType.OVERLAP;
 				}
-				if (y / 112 != (y + sprite.height) / 112) {
+				if (y / BGMap.MAPCHIP_HEIGHT != (y + sprite.height) / BGMap.MAPCHIP_HEIGHT) {
 					return BGMap.BGType.OVERLAP;
 				}
-				return bgmap.BGTypes[bgmap.Map[y / 112][x / 112]];
+				return bgmap.BGTypes[bgmap.Map[y / BGMap.MAPCHIP_HEIGHT][x / BGMap.MAPCHIP_WIDTH]];
 			}
 		}
 		/// <summary>
@@ -350,13 +350,13 @@ namespace CornerCrash
 			get {
 				// A direction is read only while the sprite sits fully inside one tile. Otherwise
 				// VOID is returned.
-				if (x / 112 != (x + sprite.width) / 112) {
+				if (x / BGMap.MAPCHIP_WIDTH != (x + sprite.width) / BGMap.MAPCHIP_WIDTH) {
 					return NowDirection.VOID;
 				}
-				if (y / 112 != (y + sprite.height) / 112) {
+				if (y / BGMap.MAPCHIP_HEIGHT != (y + sprite.height) / BGMap.MAPCHIP_HEIGHT) {
 					return NowDirection.VOID;
 				}
-				BGMap.Direct dir = bgmap.getBGDirects(bgmap.DirectMap[y / 112][x / 112]);
+				BGMap.Direct dir = bgmap.getBGDirects(bgmap.DirectMap[y / BGMap.MAPCHIP_HEIGHT][x / BGMap.MAPCHIP_WIDTH]);
 				return NextDirectTbl[(int)dir];
 			}
 		}

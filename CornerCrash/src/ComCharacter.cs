@@ -60,12 +60,12 @@ namespace CornerCrash
         public override void setMapPosition(int sx, int sy)
         {
             // One map cell is 112 pixels, so cell (2,3) starts at pixel (224,336).
-            x = sx * 112;
-            y = sy * 112;
+            x = sx * BGMap.MAPCHIP_WIDTH;
+            y = sy * BGMap.MAPCHIP_HEIGHT;
 
             // The seed comes from the position, so characters created together do not share a
             // time-based seed. Cell (2,3) gives 227.
-            movernd = new Random(sx * 112 + sy);
+            movernd = new Random(sx * BGMap.MAPCHIP_WIDTH + sy);
         }
 
         #endregion

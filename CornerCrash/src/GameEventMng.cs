@@ -341,22 +341,22 @@ namespace CornerCrash
                             // There is no zero skip here, so 0 means column 0. The player must lie
                             // wholly inside one 112-wide cell. Example: x=230 and width 32 give
                             // cells 2 and 2, which passes; x=200 gives 1 and 2, which fails.
-                            if (player.x / 112 != (Int32)evttable[i][key, TypeCode.Int32])
+                            if (player.x / BGMap.MAPCHIP_WIDTH != (Int32)evttable[i][key, TypeCode.Int32])
                             {
                                 chk = false;
                             }
-                            if( player.x / 112 != (player.x + player.sprite.width) / 112 ){
+                            if( player.x / BGMap.MAPCHIP_WIDTH != (player.x + player.sprite.width) / BGMap.MAPCHIP_WIDTH ){
                                 chk = false;
                             }
                             continue;
                          // マップＹチェック
                         case "mapy":
                             // Same rule on the y axis with 112-high cells.
-                            if( player.y / 112 != (Int32)evttable[i][key, TypeCode.Int32] ){
+                            if( player.y / BGMap.MAPCHIP_HEIGHT != (Int32)evttable[i][key, TypeCode.Int32] ){
                                 chk = false;
                             }
                             
-                            if( player.y / 112 != (player.y + player.sprite.height) / 112 ){
+                            if( player.y / BGMap.MAPCHIP_HEIGHT != (player.y + player.sprite.height) / BGMap.MAPCHIP_HEIGHT ){
                                 chk = false;
                             }
                             continue;

@@ -254,8 +254,8 @@ namespace CornerCrash
 			for (int i = 0; i < pMap.Length; i++) {
 				for (int j = 0; j < pMap[0].Length; j++) {
 					if (pMap[i][j] == 1) {
-						x = 112 * j;
-						y = 112 * i;
+						x = BGMap.MAPCHIP_WIDTH * j;
+						y = BGMap.MAPCHIP_HEIGHT * i;
 						return;
 					}
 				}

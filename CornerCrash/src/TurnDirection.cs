@@ -22,8 +22,8 @@ namespace CornerCrash
 		public void setupTable(Character charp,BGMap map)
 		{
 			// Map tiles are 112 px square.
-			int	curmapX = charp.x / 112;
-			int curmapY = charp.y / 112;
+			int	curmapX = charp.x / BGMap.MAPCHIP_WIDTH;
+			int curmapY = charp.y / BGMap.MAPCHIP_HEIGHT;
 			max = 0;
 
 			// Only CORNER, TJIRO and JYUJIRO tiles give choices; elsewhere max stays 0.
@@ -37,11 +37,11 @@ namespace CornerCrash
 
 			// The sprite has to lie wholly inside one tile, counting its far edge; otherwise no
 			// turn is offered.
-			if( charp.x / 112 != (charp.x + charp.sprite.width) / 112 )
+			if( charp.x / BGMap.MAPCHIP_WIDTH != (charp.x + charp.sprite.width) / BGMap.MAPCHIP_WIDTH )
 			{
 				return;
 			}
-			if( charp.y / 112 != (charp.y + charp.sprite.height) / 112 )
+			if( charp.y / BGMap.MAPCHIP_HEIGHT != (charp.y + charp.sprite.height) / BGMap.MAPCHIP_HEIGHT )
 			{
 				return;
 			}
