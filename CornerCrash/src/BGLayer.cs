@@ -59,8 +59,8 @@ namespace CornerCrash
 			screen = pscreen;
 
 			MapContext = new DrawContext();
-			MapContext.SetScreenSize(800f, 600f);
-			MapContext.SetClipRect(new Rect(0f, 0f, 800f, 600f));
+			MapContext.SetScreenSize(Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT);
+			MapContext.SetClipRect(new Rect(0f, 0f, Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT));
 			MapContext.SetOffset(0f, 0f);
 			// Map size in pixels, with the column count taken from row 0. Ten columns by eight
 			// rows gives 1120x896.

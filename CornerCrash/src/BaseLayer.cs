@@ -80,9 +80,9 @@ namespace CornerCrash
 				basey = basePointChar.y + basePointChar.sprite.height / 2 - 300;
 				// Clamps the view so it stays inside the map edges.
 				if ( basex < 0 ) { basex = 0; }
-				else if ( basex + 800 > Width ) { basex = Width - 800; }
+				else if ( basex + Util.WINDOWSCREENWIDTH > Width ) { basex = Width - Util.WINDOWSCREENWIDTH; }
 				if ( basey < 0 ) { basey = 0; }
-				else if ( basey + 600 > Height ) { basey = Height - 600; }
+				else if ( basey + Util.WINDOWSCREENHEIGHT > Height ) { basey = Height - Util.WINDOWSCREENHEIGHT; }
 			}
 		}
 

@@ -148,21 +148,21 @@ namespace CornerCrash
 			}
 			//----------------- curpos > 0 mask位置
 			if (px > 0 && py > 0) {
-				screen.DrawPolygon(0, 0, 800, 0, 800, py, 0, py);
-				screen.DrawPolygon(0 ,py, px, py, px, 600, 0 ,600);
-				screen.DrawPolygon(px  ,py + maskh, px + maskw, py + maskh, px + maskw, 600,px ,600);
-				screen.DrawPolygon(px + maskw,py, px + 800, py, 800, 600,px + maskw , 600);
+				screen.DrawPolygon(0, 0, Util.WINDOWSCREENWIDTH, 0, Util.WINDOWSCREENWIDTH, py, 0, py);
+				screen.DrawPolygon(0 ,py, px, py, px, Util.WINDOWSCREENHEIGHT, 0 ,Util.WINDOWSCREENHEIGHT);
+				screen.DrawPolygon(px  ,py + maskh, px + maskw, py + maskh, px + maskw, Util.WINDOWSCREENHEIGHT,px ,Util.WINDOWSCREENHEIGHT);
+				screen.DrawPolygon(px + maskw,py, px + Util.WINDOWSCREENWIDTH, py, Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT,px + maskw , Util.WINDOWSCREENHEIGHT);
 			} else if (px > 0) {
 				screen.DrawPolygon(0, 0, px, 0 , px, py + maskh, 0, py + maskh);
-				screen.DrawPolygon(0  ,py + maskh, 800, py + maskh, 800, 600,0 ,600);
-				screen.DrawPolygon(px + maskw,0, 800, 0, 800, py + maskh,px + maskw , py + maskh);
+				screen.DrawPolygon(0  ,py + maskh, Util.WINDOWSCREENWIDTH, py + maskh, Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT,0 ,Util.WINDOWSCREENHEIGHT);
+				screen.DrawPolygon(px + maskw,0, Util.WINDOWSCREENWIDTH, 0, Util.WINDOWSCREENWIDTH, py + maskh,px + maskw , py + maskh);
 			} else if (py > 0) {
-				screen.DrawPolygon(0, 0, 800, 0, 800, py, 0, py);
-				screen.DrawPolygon(px + maskw ,py, 800, py , 800, py + maskh,px + maskw , py + maskh);
-				screen.DrawPolygon(0  ,py + maskh, 800, py + maskh, 800, 600,0 ,600);
+				screen.DrawPolygon(0, 0, Util.WINDOWSCREENWIDTH, 0, Util.WINDOWSCREENWIDTH, py, 0, py);
+				screen.DrawPolygon(px + maskw ,py, Util.WINDOWSCREENWIDTH, py , Util.WINDOWSCREENWIDTH, py + maskh,px + maskw , py + maskh);
+				screen.DrawPolygon(0  ,py + maskh, Util.WINDOWSCREENWIDTH, py + maskh, Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT,0 ,Util.WINDOWSCREENHEIGHT);
 			} else {
-				screen.DrawPolygon(px + maskw, 0, 800, 0, 800, py + maskh, px + maskw, py + maskh);
-				screen.DrawPolygon(0, py + maskh, 800, py + maskh, 800, 600, 0, 600);
+				screen.DrawPolygon(px + maskw, 0, Util.WINDOWSCREENWIDTH, 0, Util.WINDOWSCREENWIDTH, py + maskh, px + maskw, py + maskh);
+				screen.DrawPolygon(0, py + maskh, Util.WINDOWSCREENWIDTH, py + maskh, Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT, 0, Util.WINDOWSCREENHEIGHT);
 			}
 			
 			screen.Blt(maskTexture, px, py);

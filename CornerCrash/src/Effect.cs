@@ -80,7 +80,7 @@ namespace CornerCrash
 				// tint later drawing.
 				screen.GetColor(out r, out g, out b, out a);
 				screen.SetColor(255,0,0,128);
-				screen.DrawPolygon(0, 0, 800, 0, 800, 600, 0, 600);
+				screen.DrawPolygon(0, 0, Util.WINDOWSCREENWIDTH, 0, Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT, 0, Util.WINDOWSCREENHEIGHT);
 				screen.SetColor(r, g, b, a);
 			}
 
@@ -108,7 +108,7 @@ namespace CornerCrash
 			int r, g, b, a;
 			screen.GetColor(out r, out g, out b, out a);
 			screen.SetColor(255, 0, 0, 128);
-			screen.DrawPolygon(0, 0, 800, 0, 800, 600, 0, 600);
+			screen.DrawPolygon(0, 0, Util.WINDOWSCREENWIDTH, 0, Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT, 0, Util.WINDOWSCREENHEIGHT);
 			screen.SetColor(r, g, b, a);
 
 			if (time >= (int)Time.BLOODEND) {

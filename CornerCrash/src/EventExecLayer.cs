@@ -86,13 +86,13 @@ namespace CornerCrash
             fontrp.SetLoader(fontldr,0);
             
             smtloader = new SmartFontLoader();
-            bigfontldr = smtloader.LoadDefFile("mem:msgothic.ttc, "+80+", 0, 0");
+            bigfontldr = smtloader.LoadDefFile("mem:msgothic.ttc, "+CornerCrashDefine.BIGFONT_WIDTH+", 0, 0");
             
             bigfontrp = new FontRepository(delegate { return new GlTexture(); });
             bigfontrp.SetLoader(bigfontldr,0);
             
             smtloader = new SmartFontLoader();
-            smallfontldr = smtloader.LoadDefFile("mem:msgothic.ttc, "+18+", 0, 0");
+            smallfontldr = smtloader.LoadDefFile("mem:msgothic.ttc, "+CornerCrashDefine.SMALLFONT_WIDTH+", 0, 0");
             
             smallfontrp = new FontRepository(delegate { return new GlTexture(); });
             smallfontrp.SetLoader(smallfontldr,0);
@@ -404,7 +404,7 @@ namespace CornerCrash
                     EventImageWindow.getInstance().openWindow();
                     
                     //行数に関係なく表示
-                    screen.Blt(msgwintexture,0,Util.WINDOWSCREENHEIGHT-200);
+                    screen.Blt(msgwintexture,0,Util.WINDOWSCREENHEIGHT-CornerCrashDefine.MSG_WINDOW_HEIGHT);
                     
                     framecounter++;
                     
@@ -427,7 +427,7 @@ namespace CornerCrash
                     int cnvstart = msgstart;
                     // At most five lines are drawn, each 1.5 font heights apart; with a 24 px font
                     // that is 36 px per line.
-                    for(int i=0; i < 5; i++) {
+                    for(int i=0; i < CornerCrashDefine.MSG_WINDOW_LINECNT; i++) {
                         int cnvend = dispmsg.IndexOf("\n",cnvstart);
                         // An empty line (two newlines in a row) or running off the end of the text
                         // stops drawing.
@@ -439,7 +439,7 @@ namespace CornerCrash
                         } else {
                             msgtexture = fontrp.GetTexture(dispmsg.Substring(cnvstart),0);
                         }
-                        screen.Blt(msgtexture,fontwidth,(int)(i*fontwidth*1.5)+Util.WINDOWSCREENHEIGHT-200);
+                        screen.Blt(msgtexture,fontwidth,(int)(i*fontwidth*1.5)+Util.WINDOWSCREENHEIGHT-CornerCrashDefine.MSG_WINDOW_HEIGHT);
                         // Each line texture is released right after the blit, since a new one is
                         // built every frame.
                         msgtexture.Release();
@@ -471,8 +471,8 @@ namespace CornerCrash
             msgtexture.Release();
             msgtexture = smallfontrp.GetTexture(stagestartmsg,0);
             screen.Blt(msgtexture,(Util.WINDOWSCREENWIDTH-
-                        stagestartmsg.Length*18)/2,
-                        Util.WINDOWSCREENHEIGHT/2-18/2+(int)(fontwidth*1.5));
+                        stagestartmsg.Length*CornerCrashDefine.SMALLFONT_WIDTH)/2,
+                        Util.WINDOWSCREENHEIGHT/2-CornerCrashDefine.SMALLFONT_WIDTH/2+(int)(fontwidth*1.5));
             msgtexture.Release();
         }
         
@@ -493,7 +493,7 @@ namespace CornerCrash
             }
             msgtexture = bigfontrp.GetTexture(stageclrmsg,0);
 			screen.Blt(msgtexture,(Util.WINDOWSCREENWIDTH-
-						stageclrmsg.Length*80)/2,
+						stageclrmsg.Length*CornerCrashDefine.BIGFONT_WIDTH)/2,
 						Util.WINDOWSCREENHEIGHT/2-40);
 			msgtexture.Release();
         }
@@ -505,7 +505,7 @@ namespace CornerCrash
             String str = "ゲームオーバー！！";
             msgtexture = bigfontrp.GetTexture(str,0);
 			screen.Blt(msgtexture,(Util.WINDOWSCREENWIDTH-
-						str.Length*80)/2,
+						str.Length*CornerCrashDefine.BIGFONT_WIDTH)/2,
 						Util.WINDOWSCREENHEIGHT/2-40);
 			msgtexture.Release();
         }

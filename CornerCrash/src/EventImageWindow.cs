@@ -70,16 +70,16 @@ namespace CornerCrash
             {
                 nowheight += 10;
             }
-            if (nowheight > 300)
+            if (nowheight > CornerCrashDefine.EVENT_WINDOW_HEIGHT)
             {
-                nowheight = 300;
+                nowheight = CornerCrashDefine.EVENT_WINDOW_HEIGHT;
             }
             // Shows the middle band of the image, centred on y=250. At height 100, rows 100 to 200
             // are drawn at y=200.
-            rect.SetRect(0, (300 - nowheight) / 2, 800, (300 - nowheight) / 2 + nowheight);
-            screen.Blt(texture, 0, 100 + (300 - nowheight) / 2, rect);
+            rect.SetRect(0, (CornerCrashDefine.EVENT_WINDOW_HEIGHT - nowheight) / 2, CornerCrashDefine.EVENT_WINDOW_WIDTH, (CornerCrashDefine.EVENT_WINDOW_HEIGHT - nowheight) / 2 + nowheight);
+            screen.Blt(texture, 0, 100 + (CornerCrashDefine.EVENT_WINDOW_HEIGHT - nowheight) / 2, rect);
 
-            if (nowheight == 300)
+            if (nowheight == CornerCrashDefine.EVENT_WINDOW_HEIGHT)
             {
                 openwindow_comp = true;
             }
@@ -99,8 +99,8 @@ namespace CornerCrash
             {
                 nowheight = 0;
             }
-            rect.SetRect(0, (300 - nowheight) / 2, 800, (300 - nowheight) / 2 + nowheight);
-            screen.Blt(texture, 0, 100 + (300 - nowheight) / 2, rect);
+            rect.SetRect(0, (CornerCrashDefine.EVENT_WINDOW_HEIGHT - nowheight) / 2, CornerCrashDefine.EVENT_WINDOW_WIDTH, (CornerCrashDefine.EVENT_WINDOW_HEIGHT - nowheight) / 2 + nowheight);
+            screen.Blt(texture, 0, 100 + (CornerCrashDefine.EVENT_WINDOW_HEIGHT - nowheight) / 2, rect);
 
             if (nowheight == 0)
             {

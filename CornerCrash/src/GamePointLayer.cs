@@ -57,7 +57,7 @@ namespace CornerCrash
 			this.texture = this.fontrp.GetTexture(String.Format("とくてん：{0:d" + this.fontcount.ToString() + "}", this.player.GamePoint), 0);
 
 			// Right-aligns by the character count: 24 * (10 + 5) = 360, so x = 440.
-			this.screen.Blt(this.texture, 800 - this.fontwidth * (this.fontcount + "とくてん：".Length), this.fontwidth / 2);
+			this.screen.Blt(this.texture, Util.WINDOWSCREENWIDTH - this.fontwidth * (this.fontcount + "とくてん：".Length), this.fontwidth / 2);
 
 			this.texture.Release();
 		}

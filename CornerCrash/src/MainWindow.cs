@@ -72,7 +72,7 @@ namespace CornerCrash
 	            FileSys.ConcatPath("archive",FileSys.GetPureFileName("archive")));
 	            FileSys.AddArchiver(FileArchiverSingleton.getInstance().Archiver);
 			}
-			ClientSize = new System.Drawing.Size(800,600);
+			ClientSize = new System.Drawing.Size(Util.WINDOWSCREENWIDTH,Util.WINDOWSCREENHEIGHT);
             window = new Win32Window2DGl(MainScreen.Handle);
             // Window is created over the picture box handle as the 2D GL variant; the screen is
             // taken from it.

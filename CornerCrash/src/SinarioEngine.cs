@@ -128,7 +128,7 @@ namespace CornerCrash
             Graphics g;
             {
                 // ForePageの初期化
-                Bitmap bmp = new Bitmap(800, 600);
+                Bitmap bmp = new Bitmap(Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT);
                 g = Graphics.FromImage(bmp);
                 g.DrawRectangle(new Pen(Color.Black), 0, 0, bmp.Width, bmp.Height);
                 // Only the fore bitmap goes to a texture here. The back bitmap is kept solely by
@@ -137,7 +137,7 @@ namespace CornerCrash
                 g.Dispose();
                 g = null;
 
-                Bitmap backbmp = new Bitmap(800, 600);
+                Bitmap backbmp = new Bitmap(Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT);
                 g = Graphics.FromImage(backbmp);
                 g.DrawRectangle(new Pen(Color.Black), 0, 0, backbmp.Width, backbmp.Height);
                 g.Dispose();
@@ -398,7 +398,7 @@ namespace CornerCrash
 
             // The rebuilt base bitmap goes through setBmp before Resume, so the restored layers
             // composite onto a fresh 800x600 canvas.
-            Bitmap bmp = new Bitmap(800, 600);
+            Bitmap bmp = new Bitmap(Util.WINDOWSCREENWIDTH, Util.WINDOWSCREENHEIGHT);
             g = Graphics.FromImage(bmp);
             g.DrawRectangle(new Pen(Color.Black), 0, 0, bmp.Width, bmp.Height);
 
@@ -1018,7 +1018,7 @@ namespace CornerCrash
                     !this.istranswait && !issoundwait)
                 {
                     // 表示エリアが5行以上なら、1行目を削除して新たに1行表示できるようにする。
-                    if (this.linecnt >= 5)
+                    if (this.linecnt >= CornerCrashDefine.MSG_WINDOW_LINECNT)
                     {
                         this.disptxt.Remove(0, this.disptxt.ToString().IndexOf("\n") + 1);
                         this.linecnt--;
@@ -1061,7 +1061,7 @@ namespace CornerCrash
             // 文字表示(テクスチャを生成して表示したらすぐに開放する)
             String temptxt = this.disptxt.ToString();
             int head = 0;
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < CornerCrashDefine.MSG_WINDOW_LINECNT; i++)
             {
                 int fpos = 0;
                 if (temptxt.Length <= head)
@@ -1084,7 +1084,7 @@ namespace CornerCrash
                 }
                 // Each line is drawn at x=24 and y=412+i*36 with fontwidth 24, so line 0 is at 412
                 // and line 4 is at 556.
-                this.screen.Blt(this.msgtexture, this.fontwidth, (this.fontwidth / 2 + 600 - 200 + (int)(i * this.fontwidth * 1.5)));
+                this.screen.Blt(this.msgtexture, this.fontwidth, (this.fontwidth / 2 + Util.WINDOWSCREENHEIGHT - CornerCrashDefine.MSG_WINDOW_HEIGHT + (int)(i * this.fontwidth * 1.5)));
                 // A texture is created and released every frame for each line, so nothing from the
                 // previous frame's text is kept.
                 this.msgtexture.Release();
@@ -1110,7 +1110,7 @@ namespace CornerCrash
             String ctmp = "";
             // Wrap width is 800/24-2 = 31. The character that reaches the width is appended with a
             // '\n', so a line holds 32 characters.
-            int dispcnt = (800 / this.fontwidth);
+            int dispcnt = (Util.WINDOWSCREENWIDTH / this.fontwidth);
             dispcnt -= 2;
             this.isbreak = false;
             int i;
@@ -1119,7 +1119,7 @@ namespace CornerCrash
             {
                 // 文字指定エリアが、実描画可能幅だったり、処理終了リクエストや判定終了リクエストが
                 // 発生したらここで終わり
-                if (this.linecnt >= 5 ||
+                if (this.linecnt >= CornerCrashDefine.MSG_WINDOW_LINECNT ||
                     this.exit || this.isbreak)
                 {
                     this.curtxtpnt = i; // 現在の指定ポインタを記録

@@ -34,8 +34,8 @@ namespace CornerCrash
 		public void moveSprite()
 		{
 			// 画面幅より大きくならず、小さくならないようにしばる
-			if (sprite.x + mx + sprite.width > 800) {
-				sprite.x = 800 - sprite.width;
+			if (sprite.x + mx + sprite.width > Util.WINDOWSCREENWIDTH) {
+				sprite.x = Util.WINDOWSCREENWIDTH - sprite.width;
 				mx = -mx;
 			} else if (sprite.x + mx < 0) {
 				sprite.x = 0;
@@ -43,8 +43,8 @@ namespace CornerCrash
 			}
 
 			// 画面幅より大きくならず、小さくならないようにしばる
-			if (sprite.y + my + sprite.height > 600) {
-				sprite.y = 600 - sprite.height;
+			if (sprite.y + my + sprite.height > Util.WINDOWSCREENHEIGHT) {
+				sprite.y = Util.WINDOWSCREENHEIGHT - sprite.height;
 				my = -my;
 			} else if (sprite.y + my < 0) {
 				sprite.y = 0;

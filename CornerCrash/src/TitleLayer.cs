@@ -37,7 +37,7 @@ namespace CornerCrash
 			font.SetColor(255,255,255);
 
 			smallfont = new Font();
-			smallfontwidth = 18;
+			smallfontwidth = CornerCrashDefine.SMALLFONT_WIDTH;
 			smallfont.Load("msgothic.ttc", smallfontwidth, 0);
 			smallfont.SetColor(255,255,255);
 
@@ -95,8 +95,8 @@ namespace CornerCrash
 			// Centering assumes an 800x600 screen and characters fontwidth wide. "Corner Crash!!"
 			// is 14 x 48 = 672 wide, so x = 64 and y = (600-48)/2 = 276.
 			screen.Blt(titletexture,
-				(800-title.Length*fontwidth)/2,
-				(600-fontwidth)/2
+				(Util.WINDOWSCREENWIDTH-title.Length*fontwidth)/2,
+				(Util.WINDOWSCREENHEIGHT-fontwidth)/2
 			);
 			
 			if(!msgtexture.Loaded)
@@ -106,8 +106,8 @@ namespace CornerCrash
 			
 			// Placed below the title: y = (600-18+144)/2 = 363.
 			screen.Blt(msgtexture,
-				(800-message.Length*smallfontwidth)/2,
-				(600-smallfontwidth+fontwidth*3)/2
+				(Util.WINDOWSCREENWIDTH-message.Length*smallfontwidth)/2,
+				(Util.WINDOWSCREENHEIGHT-smallfontwidth+fontwidth*3)/2
 			);
 		}
 		

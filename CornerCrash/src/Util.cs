@@ -87,7 +87,7 @@ namespace CornerCrash
 			int dispcnt         = 0;
 			int brpos           = 0;
 
-			dispcnt     = 800/fontwidth;
+			dispcnt     = WINDOWSCREENWIDTH/fontwidth;
 			dispcnt    -= 2;
 			
 
