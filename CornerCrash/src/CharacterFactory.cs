@@ -53,13 +53,13 @@ namespace CornerCrash
 			}
 			switch(index)
 			{
-				case 1: return new PlayerChar(pscreen,pMap);
-				case 6: return new Kaisyain(pscreen, pMap);
-				case 2: return new OnyanokoBase(pscreen,pMap);
-				case 3: return new Onyanoko2(pscreen,pMap);
-				case 4: return new Yandere(pscreen,pMap);
-				case 5: return new UhoGoodMan(pscreen,pMap);
-				case 7: return new Police(pscreen,pMap);
+				case (int)CornerCrashDefine.characterType.Player: return new PlayerChar(pscreen,pMap);
+				case (int)CornerCrashDefine.characterType.Kaisyain: return new Kaisyain(pscreen, pMap);
+				case (int)CornerCrashDefine.characterType.Onyanoko: return new OnyanokoBase(pscreen,pMap);
+				case (int)CornerCrashDefine.characterType.Onyanoko2: return new Onyanoko2(pscreen,pMap);
+				case (int)CornerCrashDefine.characterType.Yandere: return new Yandere(pscreen,pMap);
+				case (int)CornerCrashDefine.characterType.Uho: return new UhoGoodMan(pscreen,pMap);
+				case (int)CornerCrashDefine.characterType.Police: return new Police(pscreen,pMap);
 			}
 			throw new CornerCrashException( this, 
 				System.Reflection.MethodInfo.GetCurrentMethod(),

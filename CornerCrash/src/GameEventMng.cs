@@ -331,7 +331,7 @@ namespace CornerCrash
                             }
 
                             // 一致しない
-                            if (charlayer.Time / 30 <= (Int32)evttable[i][key, TypeCode.Int32])
+                            if (charlayer.Time / CornerCrashDefine.EVENTEXEC_TIME_BASE <= (Int32)evttable[i][key, TypeCode.Int32])
                             {
                                 chk = false;
                             }

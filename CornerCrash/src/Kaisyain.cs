@@ -23,8 +23,8 @@ namespace CornerCrash
 		public override void LoadSprite()
 		{
 			textureList = KaisyainTexture.getInstance().TextureList;
-			sprite = new BaseSprite( screen, textureList[0] );	// 仮の処理	
-			beforeDirection = 0;
+			sprite = new BaseSprite( screen, textureList[(int)KaisyainTexture.TEXTURE.BOTTOM] );	// 仮の処理	
+			beforeDirection = (int)KaisyainTexture.TEXTURE.BOTTOM;
 		}
 
 		/// <summary>
@@ -88,14 +88,14 @@ namespace CornerCrash
 								
 				if( backmvstate == Character.BackMoveSt.MoveR )
 				{
-					sprite.setTexture( textureList[7] );	// 仮の処理
-					beforeDirection = 7;
+					sprite.setTexture( textureList[(int)KaisyainTexture.TEXTURE.TOP2] );	// 仮の処理
+					beforeDirection = (int)KaisyainTexture.TEXTURE.TOP2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}
 				else
 				{
-					sprite.setTexture( textureList[8] );	// 仮の処理
-					beforeDirection = 8;
+					sprite.setTexture( textureList[(int)KaisyainTexture.TEXTURE.TOP1] );	// 仮の処理
+					beforeDirection = (int)KaisyainTexture.TEXTURE.TOP1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -116,14 +116,14 @@ namespace CornerCrash
 			{
 				if( backmvstate == Character.BackMoveSt.MoveR )
 				{
-					sprite.setTexture( textureList[1] );	// 仮の処理
-					beforeDirection = 1;
+					sprite.setTexture( textureList[(int)KaisyainTexture.TEXTURE.BOTTOM2] );	// 仮の処理
+					beforeDirection = (int)KaisyainTexture.TEXTURE.BOTTOM2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}
 				else
 				{
-					sprite.setTexture( textureList[2] );	// 仮の処理
-					beforeDirection = 2;
+					sprite.setTexture( textureList[(int)KaisyainTexture.TEXTURE.BOTTOM1] );	// 仮の処理
+					beforeDirection = (int)KaisyainTexture.TEXTURE.BOTTOM1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -143,14 +143,14 @@ namespace CornerCrash
 			{
 				if( backmvstate == Character.BackMoveSt.MoveR )
 				{
-					sprite.setTexture( textureList[4] );	// 仮の処理
-					beforeDirection = 4;
+					sprite.setTexture( textureList[(int)KaisyainTexture.TEXTURE.LEFT2] );	// 仮の処理
+					beforeDirection = (int)KaisyainTexture.TEXTURE.LEFT2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}
 				else
 				{
-					sprite.setTexture( textureList[5] );	// 仮の処理
-					beforeDirection = 5;
+					sprite.setTexture( textureList[(int)KaisyainTexture.TEXTURE.LEFT1] );	// 仮の処理
+					beforeDirection = (int)KaisyainTexture.TEXTURE.LEFT1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -170,14 +170,14 @@ namespace CornerCrash
 			{
 				if( backmvstate == Character.BackMoveSt.MoveR )
 				{
-					sprite.setTexture( textureList[10] );	// 仮の処理
-					beforeDirection = 10;
+					sprite.setTexture( textureList[(int)KaisyainTexture.TEXTURE.RIGHT2] );	// 仮の処理
+					beforeDirection = (int)KaisyainTexture.TEXTURE.RIGHT2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}
 				else
 				{
-					sprite.setTexture( textureList[11] );	// 仮の処理
-					beforeDirection = 11;
+					sprite.setTexture( textureList[(int)KaisyainTexture.TEXTURE.RIGHT1] );	// 仮の処理
+					beforeDirection = (int)KaisyainTexture.TEXTURE.RIGHT1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -198,14 +198,14 @@ namespace CornerCrash
 			backmvstate = Character.BackMoveSt.NoMove;
 			switch( beforeDirection )
 			{
-				case	8	:	beforeDirection = 6; break;
-				case	7	:	beforeDirection = 6; break;
-				case	11	:	beforeDirection = 9; break;
-				case	10	:	beforeDirection = 9; break;
-				case	5	:	beforeDirection = 3; break;
-				case	4	:	beforeDirection = 3; break;
-				case	2	:	beforeDirection = 0; break;
-				case	1	:	beforeDirection = 0; break;
+				case	(int)KaisyainTexture.TEXTURE.TOP1	:	beforeDirection = (int)KaisyainTexture.TEXTURE.TOP; break;
+				case	(int)KaisyainTexture.TEXTURE.TOP2	:	beforeDirection = (int)KaisyainTexture.TEXTURE.TOP; break;
+				case	(int)KaisyainTexture.TEXTURE.RIGHT1	:	beforeDirection = (int)KaisyainTexture.TEXTURE.RIGHT; break;
+				case	(int)KaisyainTexture.TEXTURE.RIGHT2	:	beforeDirection = (int)KaisyainTexture.TEXTURE.RIGHT; break;
+				case	(int)KaisyainTexture.TEXTURE.LEFT1	:	beforeDirection = (int)KaisyainTexture.TEXTURE.LEFT; break;
+				case	(int)KaisyainTexture.TEXTURE.LEFT2	:	beforeDirection = (int)KaisyainTexture.TEXTURE.LEFT; break;
+				case	(int)KaisyainTexture.TEXTURE.BOTTOM1	:	beforeDirection = (int)KaisyainTexture.TEXTURE.BOTTOM; break;
+				case	(int)KaisyainTexture.TEXTURE.BOTTOM2	:	beforeDirection = (int)KaisyainTexture.TEXTURE.BOTTOM; break;
 			}
 			
 			sprite.setTexture( textureList[beforeDirection] );

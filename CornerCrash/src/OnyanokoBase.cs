@@ -87,9 +87,9 @@ namespace CornerCrash
 		public override void LoadSprite()
 		{						
 			textureList = OnyanokoTexture.getInstance(ImageDir).TextureList;
-			sprite = new BaseSprite(screen, textureList[0]);
+			sprite = new BaseSprite(screen, textureList[(int)OnyanokoTexture.TEXTURE.BOTTOM]);
 			
-    	beforeDirection = 0;
+    	beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM;
 		}
 		
 		public override void Control()
@@ -235,12 +235,12 @@ namespace CornerCrash
 			//----------------- 一定時間ごとに画像変更
 			if (animinterval <= 0 || IsChangeDirection(OnyanokoTexture.TEXTURE.TOP)){
 				if (backmvstate == Character.BackMoveSt.MoveR){
-					sprite.setTexture(textureList[7]);
-					beforeDirection = 7;
+					sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.TOP2]);
+					beforeDirection = (int)OnyanokoTexture.TEXTURE.TOP2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}else{
-					sprite.setTexture(textureList[8]);
-					beforeDirection = 8;
+					sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.TOP1]);
+					beforeDirection = (int)OnyanokoTexture.TEXTURE.TOP1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -261,12 +261,12 @@ namespace CornerCrash
 		{
 			if (animinterval <= 0 || IsChangeDirection(OnyanokoTexture.TEXTURE.BOTTOM)) {
 				if (backmvstate == Character.BackMoveSt.MoveR){
-					sprite.setTexture(textureList[1]);
-					beforeDirection = 1;
+					sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.BOTTOM2]);
+					beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}else{
-					sprite.setTexture(textureList[2]);
-					beforeDirection = 2;
+					sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.BOTTOM1]);
+					beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -287,12 +287,12 @@ namespace CornerCrash
 			if (animinterval <= 0 || IsChangeDirection(OnyanokoTexture.TEXTURE.LEFT) )
 			{
 				if (backmvstate == Character.BackMoveSt.MoveR){
-					sprite.setTexture(textureList[4]);
-					beforeDirection = 4;
+					sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.LEFT2]);
+					beforeDirection = (int)OnyanokoTexture.TEXTURE.LEFT2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}else{
-					sprite.setTexture(textureList[5]);
-					beforeDirection = 5;
+					sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.LEFT1]);
+					beforeDirection = (int)OnyanokoTexture.TEXTURE.LEFT1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -312,12 +312,12 @@ namespace CornerCrash
 			//----------------- 一定時間ごとに画像変更
 			if (animinterval <= 0 || IsChangeDirection(OnyanokoTexture.TEXTURE.RIGHT)) {
 					if (backmvstate == Character.BackMoveSt.MoveR){
-						sprite.setTexture(textureList[10]);
-						beforeDirection = 10;
+						sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.RIGHT2]);
+						beforeDirection = (int)OnyanokoTexture.TEXTURE.RIGHT2;
 						backmvstate = Character.BackMoveSt.MoveL;
 					}else{
-						sprite.setTexture(textureList[11]);
-						beforeDirection = 11;
+						sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.RIGHT1]);
+						beforeDirection = (int)OnyanokoTexture.TEXTURE.RIGHT1;
 						backmvstate = Character.BackMoveSt.MoveR;
 					}
 					animinterval = animintervalmax;
@@ -340,14 +340,14 @@ namespace CornerCrash
 			backmvstate = Character.BackMoveSt.NoMove;
 			//----------------- 方向に対応した立ちポジを一時保管しておく ---------------
 			switch (beforeDirection) {
-				case 8 : beforeDirection = 6;break;
-				case 7 : beforeDirection = 6;break;
-				case 11 : beforeDirection = 9;break;
-				case 10 : beforeDirection = 9;break;
-				case 5 : beforeDirection = 3;break;
-				case 4 : beforeDirection = 3;break;
-				case 2 : beforeDirection = 0;break;
-				case 1 : beforeDirection = 0;break;
+				case (int)OnyanokoTexture.TEXTURE.TOP1 : beforeDirection = (int)OnyanokoTexture.TEXTURE.TOP;break;
+				case (int)OnyanokoTexture.TEXTURE.TOP2 : beforeDirection = (int)OnyanokoTexture.TEXTURE.TOP;break;
+				case (int)OnyanokoTexture.TEXTURE.RIGHT1 : beforeDirection = (int)OnyanokoTexture.TEXTURE.RIGHT;break;
+				case (int)OnyanokoTexture.TEXTURE.RIGHT2 : beforeDirection = (int)OnyanokoTexture.TEXTURE.RIGHT;break;
+				case (int)OnyanokoTexture.TEXTURE.LEFT1 : beforeDirection = (int)OnyanokoTexture.TEXTURE.LEFT;break;
+				case (int)OnyanokoTexture.TEXTURE.LEFT2 : beforeDirection = (int)OnyanokoTexture.TEXTURE.LEFT;break;
+				case (int)OnyanokoTexture.TEXTURE.BOTTOM1 : beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM;break;
+				case (int)OnyanokoTexture.TEXTURE.BOTTOM2 : beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM;break;
 			}
 			sprite.setTexture(textureList[beforeDirection]);
 		}
@@ -515,7 +515,7 @@ namespace CornerCrash
 				else if (SpecialPointTimeCnt <= (int)spTimeCnt.LOWPNT ){
 					addpoint += 100;
 				}
-				else{addpoint = 100;}
+				else{addpoint = (int)addPoint.DEFAULT;}
 				
 				eventid = HitEvtDefTbl.getInstance().EventSearch(UniqCharType, false);
 				GameEventMng.getInstance().charHitNotice(UniqCharType);
@@ -535,7 +535,7 @@ namespace CornerCrash
 		public override void drawIcon()
 		{
 			if (noPointTimeCnt > 0) {
-				screen.Blt(textureList[12] , sprite.x  ,sprite.y  );
+				screen.Blt(textureList[(int)OnyanokoTexture.TEXTURE.HITICON] , sprite.x  ,sprite.y  );
 			}
 		}
 

@@ -64,18 +64,18 @@ namespace CornerCrash
 		protected void Load(string imgdir)
 		{
 			textureList=new GlTexture[(int)TEXTURE.MAX];
-			textureList[6]=new GlTexture();
-			textureList[8]=new GlTexture();
-			textureList[7]=new GlTexture();
-			textureList[0]=new GlTexture();
-			textureList[2]=new GlTexture();
-			textureList[1]=new GlTexture();
-			textureList[3]=new GlTexture();
-			textureList[5]=new GlTexture();
-			textureList[4]=new GlTexture();
-			textureList[9]=new GlTexture();
-			textureList[11]=new GlTexture();
-			textureList[10]=new GlTexture();
+			textureList[(int)TEXTURE.TOP]=new GlTexture();
+			textureList[(int)TEXTURE.TOP1]=new GlTexture();
+			textureList[(int)TEXTURE.TOP2]=new GlTexture();
+			textureList[(int)TEXTURE.BOTTOM]=new GlTexture();
+			textureList[(int)TEXTURE.BOTTOM1]=new GlTexture();
+			textureList[(int)TEXTURE.BOTTOM2]=new GlTexture();
+			textureList[(int)TEXTURE.LEFT]=new GlTexture();
+			textureList[(int)TEXTURE.LEFT1]=new GlTexture();
+			textureList[(int)TEXTURE.LEFT2]=new GlTexture();
+			textureList[(int)TEXTURE.RIGHT]=new GlTexture();
+			textureList[(int)TEXTURE.RIGHT1]=new GlTexture();
+			textureList[(int)TEXTURE.RIGHT2]=new GlTexture();
 			// A fullset.gif is used in place of the twelve separate images when it exists.
 			if(  Util.IsExist( imgdir + "/fullset.gif" ) )
 			{
@@ -90,18 +90,18 @@ namespace CornerCrash
 
 		protected void LoadFromFile(string imgdir)
 		{
-			textureList[6].Load(imgdir+"/top.gif");
-			textureList[8].Load(imgdir+"/top1.gif");
-			textureList[7].Load(imgdir+"/top2.gif");
-			textureList[0].Load(imgdir+"/bottom.gif");
-			textureList[2].Load(imgdir+"/bottom1.gif");
-			textureList[1].Load(imgdir+"/bottom2.gif");
-			textureList[3].Load(imgdir+"/left.gif");
-			textureList[5].Load(imgdir+"/left1.gif");
-			textureList[4].Load(imgdir+"/left2.gif");
-			textureList[9].Load(imgdir+"/right.gif");
-			textureList[11].Load(imgdir+"/right1.gif");
-			textureList[10].Load(imgdir+"/right2.gif");
+			textureList[(int)TEXTURE.TOP].Load(imgdir+"/top.gif");
+			textureList[(int)TEXTURE.TOP1].Load(imgdir+"/top1.gif");
+			textureList[(int)TEXTURE.TOP2].Load(imgdir+"/top2.gif");
+			textureList[(int)TEXTURE.BOTTOM].Load(imgdir+"/bottom.gif");
+			textureList[(int)TEXTURE.BOTTOM1].Load(imgdir+"/bottom1.gif");
+			textureList[(int)TEXTURE.BOTTOM2].Load(imgdir+"/bottom2.gif");
+			textureList[(int)TEXTURE.LEFT].Load(imgdir+"/left.gif");
+			textureList[(int)TEXTURE.LEFT1].Load(imgdir+"/left1.gif");
+			textureList[(int)TEXTURE.LEFT2].Load(imgdir+"/left2.gif");
+			textureList[(int)TEXTURE.RIGHT].Load(imgdir+"/right.gif");
+			textureList[(int)TEXTURE.RIGHT1].Load(imgdir+"/right1.gif");
+			textureList[(int)TEXTURE.RIGHT2].Load(imgdir+"/right2.gif");
 		}
 
 

@@ -22,8 +22,7 @@ namespace CornerCrash
     {
         private const string dirname = "sinario";
         /// <summary>
-        /// The number of frames the text fetch waits. Init, Start and Control all reset waittime to
-        /// 6 directly rather than using this constant.
+        /// The number of frames the text fetch waits; Init, Start and Control reset waittime to it.
         /// </summary>
         private const int waitmax = 6;
 
@@ -191,12 +190,12 @@ namespace CornerCrash
                 this.mouse = new MouseInput(FormInfo.getInstance().Get());
             }
 
-            spacech = " ".ToCharArray()[0];
-            tabch = "\t".ToCharArray()[0];
-            stagch = "[".ToCharArray()[0];
-            etagch = "]".ToCharArray()[0];
-            dquote = "\"".ToCharArray()[0];
-            escape = @"\".ToCharArray()[0];
+            spacech = ' ';
+            tabch = '\t';
+            stagch = '[';
+            etagch = ']';
+            dquote = '"';
+            escape = '\\';
 
             this.Init();
             this.SectionInit();
@@ -219,8 +218,7 @@ namespace CornerCrash
             this.curtxtpnt = 0;
             this.fontcnt = 0;
             this.linecnt = 0;
-            // 6 matches waitmax.
-            this.waittime = 6;
+            this.waittime = waitmax;
 
             this.fetch = false;
             this.exit = false;
@@ -973,7 +971,7 @@ namespace CornerCrash
             this.exit = false;
             this.isbreak = false;
             this.fetch = false;
-            this.waittime = 6;
+            this.waittime = waitmax;
             this.istranswait = false;
             this.issoundwait = false;
 
@@ -1025,7 +1023,7 @@ namespace CornerCrash
                     }
 
                     this.fetch = true;
-                    this.waittime = 6;
+                    this.waittime = waitmax;
                 }
             }
 

@@ -69,9 +69,9 @@ namespace CornerCrash
 		{
 			textureList = UhoGoodManTexture.getInstance().TextureList;
 
-			sprite = new BaseSprite( screen, textureList[0] );	// 仮の処理	
+			sprite = new BaseSprite( screen, textureList[(int)UhoGoodManTexture.TEXTURE.BOTTOM] );	// 仮の処理	
 			
-			beforeDirection = 0;
+			beforeDirection = (int)UhoGoodManTexture.TEXTURE.BOTTOM;
 		}
 
 		/// <summary>
@@ -326,14 +326,14 @@ namespace CornerCrash
 								
 				if( backmvstate == Character.BackMoveSt.MoveR )
 				{
-					sprite.setTexture( textureList[7] );	// 仮の処理
-					beforeDirection = 7;
+					sprite.setTexture( textureList[(int)UhoGoodManTexture.TEXTURE.TOP2] );	// 仮の処理
+					beforeDirection = (int)UhoGoodManTexture.TEXTURE.TOP2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}
 				else
 				{
-					sprite.setTexture( textureList[8] );	// 仮の処理
-					beforeDirection = 8;
+					sprite.setTexture( textureList[(int)UhoGoodManTexture.TEXTURE.TOP1] );	// 仮の処理
+					beforeDirection = (int)UhoGoodManTexture.TEXTURE.TOP1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -354,14 +354,14 @@ namespace CornerCrash
 			{
 				if( backmvstate == Character.BackMoveSt.MoveR )
 				{
-					sprite.setTexture( textureList[1] );	// 仮の処理
-					beforeDirection = 1;
+					sprite.setTexture( textureList[(int)UhoGoodManTexture.TEXTURE.BOTTOM2] );	// 仮の処理
+					beforeDirection = (int)UhoGoodManTexture.TEXTURE.BOTTOM2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}
 				else
 				{
-					sprite.setTexture( textureList[2] );	// 仮の処理
-					beforeDirection = 2;
+					sprite.setTexture( textureList[(int)UhoGoodManTexture.TEXTURE.BOTTOM1] );	// 仮の処理
+					beforeDirection = (int)UhoGoodManTexture.TEXTURE.BOTTOM1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -381,14 +381,14 @@ namespace CornerCrash
 			{
 				if( backmvstate == Character.BackMoveSt.MoveR )
 				{
-					sprite.setTexture( textureList[4] );	// 仮の処理
-					beforeDirection = 4;
+					sprite.setTexture( textureList[(int)UhoGoodManTexture.TEXTURE.LEFT2] );	// 仮の処理
+					beforeDirection = (int)UhoGoodManTexture.TEXTURE.LEFT2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}
 				else
 				{
-					sprite.setTexture( textureList[5] );	// 仮の処理
-					beforeDirection = 5;
+					sprite.setTexture( textureList[(int)UhoGoodManTexture.TEXTURE.LEFT1] );	// 仮の処理
+					beforeDirection = (int)UhoGoodManTexture.TEXTURE.LEFT1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -408,14 +408,14 @@ namespace CornerCrash
 			{
 				if( backmvstate == Character.BackMoveSt.MoveR )
 				{
-					sprite.setTexture( textureList[10] );	// 仮の処理
-					beforeDirection = 10;
+					sprite.setTexture( textureList[(int)UhoGoodManTexture.TEXTURE.RIGHT2] );	// 仮の処理
+					beforeDirection = (int)UhoGoodManTexture.TEXTURE.RIGHT2;
 					backmvstate = Character.BackMoveSt.MoveL;
 				}
 				else
 				{
-					sprite.setTexture( textureList[11] );	// 仮の処理
-					beforeDirection = 11;
+					sprite.setTexture( textureList[(int)UhoGoodManTexture.TEXTURE.RIGHT1] );	// 仮の処理
+					beforeDirection = (int)UhoGoodManTexture.TEXTURE.RIGHT1;
 					backmvstate = Character.BackMoveSt.MoveR;
 				}
 				animinterval = animintervalmax;
@@ -437,14 +437,14 @@ namespace CornerCrash
 			backmvstate = Character.BackMoveSt.NoMove;
 			switch( beforeDirection )
 			{
-				case	8	:	beforeDirection = 6; break;
-				case	7	:	beforeDirection = 6; break;
-				case	11	:	beforeDirection = 9; break;
-				case	10	:	beforeDirection = 9; break;
-				case	5	:	beforeDirection = 3; break;
-				case	4	:	beforeDirection = 3; break;
-				case	2	:	beforeDirection = 0; break;
-				case	1	:	beforeDirection = 0; break;
+				case	(int)UhoGoodManTexture.TEXTURE.TOP1	:	beforeDirection = (int)UhoGoodManTexture.TEXTURE.TOP; break;
+				case	(int)UhoGoodManTexture.TEXTURE.TOP2	:	beforeDirection = (int)UhoGoodManTexture.TEXTURE.TOP; break;
+				case	(int)UhoGoodManTexture.TEXTURE.RIGHT1	:	beforeDirection = (int)UhoGoodManTexture.TEXTURE.RIGHT; break;
+				case	(int)UhoGoodManTexture.TEXTURE.RIGHT2	:	beforeDirection = (int)UhoGoodManTexture.TEXTURE.RIGHT; break;
+				case	(int)UhoGoodManTexture.TEXTURE.LEFT1	:	beforeDirection = (int)UhoGoodManTexture.TEXTURE.LEFT; break;
+				case	(int)UhoGoodManTexture.TEXTURE.LEFT2	:	beforeDirection = (int)UhoGoodManTexture.TEXTURE.LEFT; break;
+				case	(int)UhoGoodManTexture.TEXTURE.BOTTOM1	:	beforeDirection = (int)UhoGoodManTexture.TEXTURE.BOTTOM; break;
+				case	(int)UhoGoodManTexture.TEXTURE.BOTTOM2	:	beforeDirection = (int)UhoGoodManTexture.TEXTURE.BOTTOM; break;
 			}
 			
 			sprite.setTexture( textureList[beforeDirection] );

@@ -203,9 +203,9 @@ namespace CornerCrash
 
             textureList = OnyanokoTexture.getInstance(ImageDir).TextureList;
 
-            sprite = new BaseSprite(screen, textureList[0]);
+            sprite = new BaseSprite(screen, textureList[(int)OnyanokoTexture.TEXTURE.BOTTOM]);
             
-            beforeDirection = 0;
+            beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM;
 
         } // LoadSprite()
 		
@@ -341,14 +341,14 @@ namespace CornerCrash
             {
                 if (backmvstate == BackMoveSt.MoveR)
                 {
-                    sprite.setTexture(textureList[7]);
-                    beforeDirection = 7;
+                    sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.TOP2]);
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.TOP2;
                     backmvstate = BackMoveSt.MoveL;
                 }
                 else
                 {
-                    sprite.setTexture(textureList[8]);
-                    beforeDirection = 8;
+                    sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.TOP1]);
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.TOP1;
                     backmvstate = BackMoveSt.MoveR;
                 }
                 animinterval = animintervalmax;
@@ -371,14 +371,14 @@ namespace CornerCrash
             {
                 if (backmvstate == BackMoveSt.MoveR)
                 {
-                    sprite.setTexture(textureList[1]);
-                    beforeDirection = 1;
+                    sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.BOTTOM2]);
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM2;
                     backmvstate = BackMoveSt.MoveL;
                 }
                 else
                 {
-                    sprite.setTexture(textureList[2]);
-                    beforeDirection = 2;
+                    sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.BOTTOM1]);
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM1;
                     backmvstate = BackMoveSt.MoveR;
                 }
                 animinterval = animintervalmax;
@@ -399,14 +399,14 @@ namespace CornerCrash
             {
                 if (backmvstate == BackMoveSt.MoveR)
                 {
-                    sprite.setTexture(textureList[4]);
-                    beforeDirection = 4;
+                    sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.LEFT2]);
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.LEFT2;
                     backmvstate = BackMoveSt.MoveL;
                 }
                 else
                 {
-                    sprite.setTexture(textureList[5]);
-                    beforeDirection = 5;
+                    sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.LEFT1]);
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.LEFT1;
                     backmvstate = BackMoveSt.MoveR;
                 }
                 animinterval = animintervalmax;
@@ -427,14 +427,14 @@ namespace CornerCrash
             {
                 if (backmvstate == BackMoveSt.MoveR)
                 {
-                    sprite.setTexture(textureList[10]);
-                    beforeDirection = 10;
+                    sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.RIGHT2]);
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.RIGHT2;
                     backmvstate = BackMoveSt.MoveL;
                 }
                 else
                 {
-                    sprite.setTexture(textureList[11]);
-                    beforeDirection = 11;
+                    sprite.setTexture(textureList[(int)OnyanokoTexture.TEXTURE.RIGHT1]);
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.RIGHT1;
                     backmvstate = BackMoveSt.MoveR;
                 }
                 animinterval = animintervalmax;
@@ -461,29 +461,29 @@ namespace CornerCrash
             // and 8 to 6. Any other index is shown as it stands.
             switch (beforeDirection)
             {
-                case 8:
-                    beforeDirection = 6;
+                case (int)OnyanokoTexture.TEXTURE.TOP1:
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.TOP;
                     break;
-                case 7:
-                    beforeDirection = 6;
+                case (int)OnyanokoTexture.TEXTURE.TOP2:
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.TOP;
                     break;
-                case 11:
-                    beforeDirection = 9;
+                case (int)OnyanokoTexture.TEXTURE.RIGHT1:
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.RIGHT;
                     break;
-                case 10:
-                    beforeDirection = 9;
+                case (int)OnyanokoTexture.TEXTURE.RIGHT2:
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.RIGHT;
                     break;
-                case 5:
-                    beforeDirection = 3;
+                case (int)OnyanokoTexture.TEXTURE.LEFT1:
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.LEFT;
                     break;
-                case 4:
-                    beforeDirection = 3;
+                case (int)OnyanokoTexture.TEXTURE.LEFT2:
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.LEFT;
                     break;
-                case 2:
-                    beforeDirection = 0;
+                case (int)OnyanokoTexture.TEXTURE.BOTTOM1:
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM;
                     break;
-                case 1:
-                    beforeDirection = 0;
+                case (int)OnyanokoTexture.TEXTURE.BOTTOM2:
+                    beforeDirection = (int)OnyanokoTexture.TEXTURE.BOTTOM;
                     break;
             } // switch
 
