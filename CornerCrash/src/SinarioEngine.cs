@@ -27,15 +27,15 @@ namespace CornerCrash
         private const int waitmax = 6;
 
         // メッセージ文(セリフ)表示のためだけの変数
-        private Belvedex.Draw.FpsLayer fpsLayer;
-        private Belvedex.Draw.FontRepository fontrp;
-        private Belvedex.Draw.FontLoader fontldr;
-        private Belvedex.Input.Key1 key;
-        private Belvedex.Input.MouseInput mouse;
+        private FpsLayer fpsLayer;
+        private FontRepository fontrp;
+        private FontLoader fontldr;
+        private Key1 key;
+        private MouseInput mouse;
         private Textures msgtexture;
-        private Belvedex.Draw.GlTexture msgwintexture;
-        private Belvedex.Sound.Sound soundplayer;
-        private Belvedex.Sound.Sound bgmplayer;
+        private GlTexture msgwintexture;
+        private Sound soundplayer;
+        private Sound bgmplayer;
         private string bgmname;
 
         // レイヤ関連
@@ -103,7 +103,7 @@ namespace CornerCrash
         /// Private so that only GenInstance can construct. The order matters: the layers and
         /// bitmaps must exist before Init calls LayerInit, and SectionInit loads "start.txt" last.
         /// </summary>
-        private SinarioEngine(Belvedex.Draw.Screen2DGl pscreen)
+        private SinarioEngine(Screen2DGl pscreen)
         {
             this.curSinario = new CurrentSinario();
             this.sinariostack = new Stack<CurrentSinario>();
@@ -112,16 +112,16 @@ namespace CornerCrash
 
             // メッセージ文（セリフ）表示用
             this.msgtexture = new Textures();
-            this.msgwintexture = new Belvedex.Draw.GlTexture();
+            this.msgwintexture = new GlTexture();
 
-            this.soundplayer = new Belvedex.Sound.Sound();
+            this.soundplayer = new Sound();
             this.soundplayer.Volume = 0.3f;
-            this.bgmplayer = new Belvedex.Sound.Sound();
+            this.bgmplayer = new Sound();
             this.bgmplayer.Volume = 0.3f;
 
             // レイヤ用
-            this.forepage = new Belvedex.Draw.GlTexture();
-            this.backpage = new Belvedex.Draw.GlTexture();
+            this.forepage = new GlTexture();
+            this.backpage = new GlTexture();
 
             // レイヤ初期化
             Graphics g;
@@ -148,7 +148,7 @@ namespace CornerCrash
 
             // フレーム時間（FPS)を設定
             {
-                Belvedex.Timer.FpsTimer ftm = new Belvedex.Timer.FpsTimer();
+                FpsTimer ftm = new FpsTimer();
                 // 30 fps. Fade times in ms are measured by transTimer, not in frames, so changing
                 // this value does not change how long a fade lasts.
                 ftm.Fps = 30;
@@ -173,7 +173,7 @@ namespace CornerCrash
             //デフォルトのフォント
             this.fontldr = new SmartFontLoader().LoadDefFile(
                 String.Concat("mem:msgothic.ttc, ", fontwidth, ", 0, 0"));
-            this.fontrp = new Belvedex.Draw.FontRepository(delegate { return new GlTexture(); });
+            this.fontrp = new FontRepository(delegate { return new GlTexture(); });
             this.fontrp.SetLoader(fontldr, 0);
 
             this.key = new Key1();
@@ -345,7 +345,7 @@ namespace CornerCrash
         }
         public void StopBGM()
         {
-            Belvedex.Sound.Sound.StopMusic();
+            Sound.StopMusic();
             this.bgmname = null;
         }
 
