@@ -274,17 +274,17 @@ namespace CornerCrash
 				if( chg.CharType == CornerCrashDefine.characterType.Player && noHitTimeCnt == 0)
 				{
 					// イベントに移行
-					string  exectname;
-					exectname=HitEvtDefTbl.getInstance().EventSearch(UniqCharType,false);
+					string  eventid;
+					eventid=HitEvtDefTbl.getInstance().EventSearch(UniqCharType,false);
 					// No event entry for this character type, so the fixed hit event runs.
-					if(exectname==null)
+					if(eventid==null)
 					{
 						// 固定になる
 						GameEventMng.getInstance().UhoHitEventExec();
 					}
 					else
 					{
-						GameEventMng.getInstance().EventExecRequest(exectname);
+						GameEventMng.getInstance().EventExecRequest(eventid);
 					}
 
 					GameEventMng.getInstance().charHitNotice(CharType);

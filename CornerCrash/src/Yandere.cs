@@ -228,12 +228,12 @@ namespace CornerCrash
 				}
 			} // if( player == null )
             // 移動量計算
-            int mm = movernd.Next();
-            // Random.Next is never negative, so mm is in 0..29.
-            mm %= 30;
+            int rndnum = movernd.Next();
+            // Random.Next is never negative, so rndnum is in 0..29.
+            rndnum %= 30;
 
             // 新しい方向計算
-            NowDirection newdir = ConvDirection(mm);
+            NowDirection newdir = ConvDirection(rndnum);
 
             // Vision uses last frame's facing (nowdirect), not the newly rolled direction.
             int mtchplayer = MonitoringPlayer(nowdirect);
